@@ -1,0 +1,130 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public partial class MainMenuManager : MonoBehaviour
+{
+	public partial class RoomAnimSet
+	{
+		/// <summary>
+		/// Picks one random decoration set and starts it and its sub sets, avoiding a repeat of the
+		/// last pick when there is a choice. An immediate start stops the current clip first.
+		/// </summary>
+		public void Start(bool _immediate)
+		{
+			if (!Validate())
+			{
+				return;
+			}
+			
+			List<RoomObjectAnimSet> candidates = new List<RoomObjectAnimSet>(mObjectAnimSets); 
+			// With only one candidate that one is reused so the list is never empty.
+			if (mCurAnimSet != null && candidates.Count > 1)
+			{
+				candidates.Remove(mCurAnimSet);
+			}
+			
+			int obj = Random.Range(0, candidates.Count);
+			mCurAnimSet = candidates[obj];
+			mCurAnimState = AnimState.NONE;
+			
+			if (_immediate)
+			{
+				mAnimation.Stop();
+			}
+			
+			foreach (RoomAnimSet subAnimObj in mCurAnimSet.mSubAnimSets)
+			{
+				subAnimObj.Start(_immediate);
+			}
+		}
+		
+		public void End()
+		{
+			if (mCurAnimSet == null)
+			{
+				return;
+			}
+			
+			Play(AnimState.END);
+			foreach (RoomAnimSet subAnimObj in mCurAnimSet.mSubAnimSets)
+			{
+				subAnimObj.End();
+			}
+		}
+		
+		/// <summary>
+		/// BEGIN starts hard; STAY and END cross-fade. The state is passed down to every sub set.
+		/// </summary>
+		private void Play(AnimState _animState)
+		{
+			if (mCurAnimSet == null)
+			{
+				return;
+			}
+			
+			string animName = string.Empty;
+			if (_animState == AnimState.BEGIN)
+			{
+				animName = mCurAnimSet.mBeginAnim;
+			}
+			else if (_animState == AnimState.STAY)
+			{
+				animName = mCurAnimSet.mStayAnim;
+			}
+			else if (_animState == AnimState.END)
+			{
+				animName = mCurAnimSet.mEndAnim;
+			}
+			mCurAnimState = _animState;
+			
+			// An empty clip name skips playback; for END it still stops the object.
+			if (string.IsNullOrEmpty(animName))
+			{
+				if (mCurAnimState == AnimState.END)
+				{
+					mAnimation.Stop();
+				}
+				return;
+			}
+
+			if (_animState == AnimState.BEGIN)
+			{
+				mAnimation.Play(animName);
+			}
+			else
+			{
+				mAnimation.CrossFade(animName, mFrossFadeLenght);
+			}
+			
+			foreach (RoomAnimSet subAnimObj in mCurAnimSet.mSubAnimSets)
+			{
+				subAnimObj.Play(mCurAnimState);
+			}
+		}
+
+		private bool Validate()
+		{
+			if (mTargetObject == null)
+			{
+				Debug.LogError("Room anim with null target object!");
+				return false;
+			}
+			
+			// Looked up on every start, so the target's Animation may change between plays.
+			mAnimation = mTargetObject.GetComponentInChildren<Animation>();
+			if (mAnimation == null)
+			{
+				Debug.LogError("Room anim object : " + mTargetObject.name + " with null animation component!");
+				return false;
+			}
+			
+	    	if (mObjectAnimSets.Count == 0)
+			{
+				Debug.LogError("Room anim object : " + mTargetObject.name + " with none animations!");
+				return false;
+			}
+			
+			return true;
+		}
+	}
+}
