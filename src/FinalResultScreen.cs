@@ -37,9 +37,8 @@ public class FinalResultScreen : BaseGameScreen
 	{
 		base.SetData( _data, _screens );
 		mScreenData = new GameScreenData();
-		// The total is shown at once. mCurScore is never set here, so it stays 0 and the count-up
-		// in Update doesn't run.
-		mFinalScore = ProfileManager.Instance.GetCurProfile().CurScores;
+		// The total counts up in Update from mFinalScore, which starts at 0.
+		mCurScore = ProfileManager.Instance.GetCurProfile().CurScores;
 	}
 	
 	/// <summary>
@@ -98,11 +97,13 @@ public class FinalResultScreen : BaseGameScreen
 			mCurScore -= tempF;
 			
 			mScore.mText = Mathf.RoundToInt(mFinalScore).ToString();
-			// "next" is enabled only when the count-up reaches zero.
-			if( mCurScore <= 0 )
-				mNext.SetEnabled( true );
 			mRavels.mText = "100500";
 		}
+		
+		// "next" (disabled in the prefab) is enabled once the count-up is over; a total of 0 has
+		// nothing to count, so it is enabled as soon as the wait ends.
+		if( mCurScore <= 0 )
+			mNext.SetEnabled( true );
 	}
 	
 	/// <summary>

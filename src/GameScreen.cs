@@ -411,9 +411,10 @@ public class GameScreen : BaseGameScreen
 	
 	private void OnHintPressed()
 	{
-		// hintsTime is always 0 here, so only the else branch below runs; the countdown and
-		// purchase offer branch never executes.
-		int hintsTime = 0;
+		// Seconds left until the hourly free hint, as InitHintGUI computes them. While they last,
+		// the first press of a level tells the wait and offers the timer unlock; zero or less
+		// means the free hint is available.
+		int hintsTime = 3600 - (int)( DateTime.Now - new DateTime( 2012, 1, 1 ).AddSeconds( OptionsManager.Instance.mLastHintUseTime ) ).TotalSeconds;
 		if ( hintsTime > 0 )
 		{
 			if( !OptionsManager.Instance.mTimerUnlocked && mHintState == HintState.NONE )

@@ -1,11 +1,61 @@
 using System.Xml.Schema;
 using System.Collections.Generic;
+using System.Xml;
+using UnityEngine;
     
 /// <summary>
-/// Has no members.
+/// Reads the levels data: episodes of levels, each level linked to the next of its episode.
 /// </summary>
 public class LevelSetParser 
 {
+    /// <summary>
+    /// Reads the TextAsset at the resource path; null when there is none.
+    /// </summary>
+    public static LevelsSet GetLevelSet(string _path)
+    {
+        TextAsset asset = Resources.Load(_path) as TextAsset;
+        if (asset == null)
+        {
+            Debug.LogError("No levels data at " + _path);
+            return null;
+        }
+
+        XmlDocument document = new XmlDocument();
+        document.LoadXml(asset.text);
+
+        LevelsSet set = new LevelsSet { Episodes = new List<Episode>() };
+        foreach (XmlElement episodeNode in document.DocumentElement.GetElementsByTagName("Episode"))
+        {
+            Episode episode = new Episode
+            {
+                Name = episodeNode.GetAttribute("name"),
+                TextureBackGroundName = episodeNode.GetAttribute("background"),
+                NeedToOpen = int.Parse(episodeNode.GetAttribute("needToOpen")),
+                Levels = new List<OneLevel>()
+            };
+
+            foreach (XmlElement levelNode in episodeNode.GetElementsByTagName("Level"))
+            {
+                OneLevel level = new OneLevel
+                {
+                    ButtonId = levelNode.GetAttribute("buttonId"),
+                    SceneId = levelNode.GetAttribute("sceneId"),
+                    MaxScore = int.Parse(levelNode.GetAttribute("maxScore")),
+                    RavelsCount = int.Parse(levelNode.GetAttribute("ravelsCount"))
+                };
+
+                if (episode.Levels.Count > 0)
+                {
+                    episode.Levels[episode.Levels.Count - 1].NextLevel = level;
+                }
+                episode.Levels.Add(level);
+            }
+
+            set.Episodes.Add(episode);
+        }
+
+        return set;
+    }
 }
 
 /// <summary>

@@ -34,6 +34,59 @@ public class LevelsScreen : BaseGameScreen
         mEpisodeData = Data.TryGetData<Episode>("episode");
     }
 
+    public void Start()
+    {
+        base.Start();
+
+        mCurEpisode = Data.TryGetData<int>("curEpisode");
+
+        mYesNoDialog = mCurrentObject.GetComponentInChildren<YesNoDialog>();
+        mYesNoDialog.OnButtonClick += DialogButtonClick;
+
+        mConnectionDialog = mCurrentObject.GetComponentInChildren<AppStoreConnectionDialog>();
+        if (mConnectionDialog == null)
+            Debug.LogError("no AppStoreConnectionDialog in screen");
+
+        InAppPurchase.Instance.mOnLevelsOpened = OnLevelsOpened;
+
+        mBG = Resources.Load(mEpisodeData.TextureBackGroundName) as Texture;
+        GuiPanel background = mCurrentObject.GetComponentsInChildren<GuiPanel>().FirstOrDefault(p => p.name == "background");
+        if (background != null)
+            background.mTexture = mBG;
+
+        Texture texLocked = Resources.Load("GUI/LevelsScreen/level_icon_lock") as Texture;
+        Texture texLockedDown = Resources.Load("GUI/LevelsScreen/level_icon_lock_down") as Texture;
+
+        // A level's number in the profile is its index in the episode.
+        mLockedLevels = new List<string>();
+        ProfileManager.Profile profile = ProfileManager.Instance.GetCurProfile();
+        GuiButton[] buttons = mCurrentObject.GetComponentsInChildren<GuiButton>();
+        for (int i = 0; i < mEpisodeData.Levels.Count; i++)
+        {
+            string buttonId = mEpisodeData.Levels[i].ButtonId;
+            GuiButton button = buttons.FirstOrDefault(b => b.name == buttonId);
+            if (button == null)
+                continue;
+
+            GuiNumbers number = button.gameObject.GetComponent<GuiNumbers>();
+            if (profile.LevelOpened(mCurEpisode, i))
+            {
+                if (number != null)
+                {
+                    number.mText = (i + 1).ToString();
+                    number.Resize();
+                }
+            }
+            else
+            {
+                button.SetTextures(texLocked, texLockedDown, null);
+                if (number != null)
+                    number.enabled = false;
+                mLockedLevels.Add(buttonId);
+            }
+        }
+    }
+
     public override void UninitScreen()
     {
         base.UninitScreen();

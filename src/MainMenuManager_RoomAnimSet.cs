@@ -38,6 +38,26 @@ public partial class MainMenuManager : MonoBehaviour
 			}
 		}
 		
+		/// <summary>
+		/// Moves a started set from its begin clip to its stay clip once the begin clip ends.
+		/// </summary>
+		public void Update()
+		{
+			if (mCurAnimSet == null)
+			{
+				return;
+			}
+			
+			if (mCurAnimState == AnimState.NONE)
+			{
+				Play(AnimState.BEGIN);
+			}
+			else if (mCurAnimState == AnimState.BEGIN && !mAnimation.isPlaying)
+			{
+				Play(AnimState.STAY);
+			}
+		}
+		
 		public void End()
 		{
 			if (mCurAnimSet == null)

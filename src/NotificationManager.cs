@@ -29,6 +29,14 @@ public class NotificationManager : MonoBehaviour
 	
 	public void OnApplicationPause(bool _pause)
 	{
+		if (_pause)
+		{
+			MakeNotification();
+		}
+		else
+		{
+			CancelNotification();
+		}
 	}
 	
 	/// <summary>
@@ -45,10 +53,18 @@ public class NotificationManager : MonoBehaviour
 		{
 			return;
 		}
+		
+		// One reminder at a time, a day after the game went to the background.
+		NotificationServices.CancelAllLocalNotifications();
+		
+		LocalNotification notification = new LocalNotification();
+		notification.fireDate = System.DateTime.Now.AddDays(1);
+		notification.alertBody = mMessages[Random.Range(0, mMessages.Count)];
+		NotificationServices.ScheduleLocalNotification(notification);
 	}
 	
 	public void CancelNotification()
 	{
-
+		NotificationServices.CancelAllLocalNotifications();
 	}
 }

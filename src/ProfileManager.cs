@@ -216,6 +216,44 @@ public class ProfileManager
             }
             return false;
         }
+
+        /// <summary>
+        /// Stars of the done levels of the episodes from _from up to, not including, _to.
+        /// </summary>
+        public int GetCurStars(int _from, int _to)
+        {
+            int stars = 0;
+            for (int episode = _from; episode < _to; episode++)
+            {
+                foreach (LevelResult level in GetDoneLevels(episode))
+                {
+                    stars += Core.GetStarsCount(level.mScore);
+                }
+            }
+            return stars;
+        }
+
+        /// <summary>
+        /// A level is open when all levels are bought, when it is the first of its episode, or
+        /// when the level before it is done.
+        /// </summary>
+        public bool LevelOpened(int _episode, int _level)
+        {
+            return OptionsManager.Instance.mLevelsOpened || _level == 0 || LevelDone(_episode, _level - 1);
+        }
+
+        public bool AllLevelsOpened(int _episodes, int _levels)
+        {
+            for (int episode = 0; episode < _episodes; episode++)
+            {
+                for (int level = 0; level < _levels; level++)
+                {
+                    if (!LevelOpened(episode, level))
+                        return false;
+                }
+            }
+            return true;
+        }
     }
 
     public class GameResult
