@@ -1,8 +1,9 @@
 // Stand-in for Unity's legacy Animation component, audio and particle emitters. A clip has a
 // name and a length and nothing else: playing it only moves its time on (with Time.timeScale),
 // a Once clip stops at its length, ClampForever holds, Loop goes on. An AudioSource plays for its
-// clip's length (a looping one until stopped) and each start is logged. Left out: curves and
-// what they animate, blending weights, sound output, 3D sound, particle simulation.
+// clip's length (a looping one until stopped); each start, and each stop asked of a playing source,
+// is logged. Left out: curves and what they animate, blending weights, sound output, 3D sound,
+// particle simulation.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -207,6 +208,8 @@ namespace UnityEngine
 
         public void Stop()
         {
+            if (mPlaying && clip != null)
+                Debug.Log("Audio: " + clip.name + " stops");
             mPlaying = false;
             mPaused = false;
             time = 0f;
@@ -223,7 +226,10 @@ namespace UnityEngine
                 return;
             time += _dt;
             if (!loop && time >= clip.length)
-                Stop();
+            {
+                mPlaying = false;
+                time = 0f;
+            }
         }
     }
 
