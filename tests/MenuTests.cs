@@ -1,0 +1,205 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class MenuTests : GameTest
+{
+    static ProfileManager.Profile Profile
+    {
+        get { return ProfileManager.Instance.GetCurProfile(); }
+    }
+
+    static int Count(string _text)
+    {
+        return Host.Log.Count(_l => _l.Contains(_text));
+    }
+
+    [Fact]
+    public void StartScreenOpensOptionsAndCreditsAndAsksBeforeQuitting()
+    {
+        ToStartScreen();
+        Run("click Options", "wait 0.1");
+        Assert.Equal("OptionsScreen", ScreenName);
+        Run("click Back", "wait 0.1", "click Credits", "wait 0.5");
+        Assert.Equal("CreditsScreen", ScreenName);
+        Assert.Contains(Host.Drawn, _d => _d.Content == "Curiosity is Harmless");
+        Run("click back", "wait 0.1", "click Credits", "wait 0.1", "click back", "wait 0.1");
+        Assert.Equal(1, Count("wakethecat.curiosity"));
+
+        // While the dialog shows, Play behind it does not click; No stays, Yes quits.
+        Run("key escape", "wait 0.1", "click Play", "click no", "wait 0.1");
+        Assert.Equal("StartScreen", ScreenName);
+        Assert.False(Drawn("yes"));
+        Run("key escape", "wait 0.1", "click yes", "wait 1");
+        Assert.True(Host.QuitRequested);
+    }
+
+    [Fact]
+    public void OptionsKeepChecksAndMusicResetOnHoldRestoreAndEula()
+    {
+        ToStartScreen();
+        Run("click Options", "wait 0.1", "click MusicCheckBox", "click NotificationCheckBox");
+        Assert.True(Logged("cat_f stops"));
+        Restart();
+        ToStartScreen();
+        Assert.False(Logged("cat_f plays"));
+        Run("click Options", "wait 0.1");
+        Assert.Contains(Host.Drawn, _d => _d.Object == "MusicCheckBox" && _d.Content == "off");
+        Assert.Contains(Host.Drawn, _d => _d.Object == "SoundCheckBox" && _d.Content == "on");
+        Run("click MusicCheckBox");
+        Assert.True(Logged("cat_f plays") && OptionsManager.Instance.mMusicOn && !OptionsManager.Instance.mNotificationsOn);
+
+        Profile.AddLevelDone(0, 0, 3, 1500, 20);
+        Run("click ResetGame", "wait 0.1", "click no", "click ResetGame", "wait 0.1", "press yes", "wait 2", "release yes");
+        Assert.Equal("OptionsScreen", ScreenName);
+        Assert.Equal(1, Profile.GetDoneLevelsCount());
+        Run("click ResetGame", "wait 0.1", "press yes", "wait 3.1");
+        Assert.Equal("StartScreen", ScreenName);
+        Assert.Equal(0, Profile.GetDoneLevelsCount());
+
+        Run("wait 0.1", "click Options", "wait 0.1", "click Restore", "wait 0.1");
+        Assert.True(Drawn("message") && Logged("Google Play: restore"));
+        Run("wait 1");
+        Assert.False(Drawn("message"));
+        Run("click EULA", "wait 0.1");
+        Assert.Equal("EULAScreen", ScreenName);
+        Run("key escape", "wait 0.1", "key escape", "wait 0.1");
+        Assert.Equal("StartScreen", ScreenName);
+    }
+
+    [Fact]
+    public void EulaPageOpensItsLinksAndGoesBackToTheOptions()
+    {
+        ToStartScreen();
+        Run("click Options", "wait 0.1", "click EULA", "wait 0.1", "click EULA", "click Policy", "click Terms");
+        Assert.Equal(3, Count("Application.OpenURL http://legal."));
+        Run("click back", "wait 0.1");
+        Assert.Equal("OptionsScreen", ScreenName);
+        Run("click EULA", "wait 0.1", "key escape", "wait 0.1");
+        Assert.Equal("OptionsScreen", ScreenName);
+    }
+
+    [Fact]
+    public void CreditsGoBackOnBackOrEscape()
+    {
+        ToStartScreen();
+        Run("click Credits", "wait 0.1", "click back", "wait 0.1");
+        Assert.Equal("StartScreen", ScreenName);
+        Run("click Credits", "wait 0.1", "key escape", "wait 0.1");
+        Assert.Equal("StartScreen", ScreenName);
+    }
+
+    [Fact]
+    public void AchievementsPopUpOneAfterTheOther()
+    {
+        ToStartScreen();
+        AchievementManager.Instance.AchievementDone("com.zalrizo.wakethecat.hint");
+        AchievementManager.Instance.AchievementDone("com.zalrizo.wakethecat.sleepy");
+        Run("wait 0.5");
+        Assert.Contains(Host.Drawn, _d => _d.Content == "I get the hint");
+        Assert.Contains(Host.Drawn, _d => _d.Object == "AchievementIcon" && _d.Content == "GUI/Achivement_02");
+        Assert.DoesNotContain(Host.Drawn, _d => _d.Content == "Sleepy Kitty");
+        Run("wait 2");
+        Assert.Contains(Host.Drawn, _d => _d.Content == "Sleepy Kitty");
+        Assert.DoesNotContain(Host.Drawn, _d => _d.Content == "I get the hint");
+        Run("wait 2");
+        Assert.False(Drawn("AchievementScreen"));
+    }
+
+    [Fact]
+    public void RemindersAreScheduledOnPauseAndCancelledOnResumeUnlessOff()
+    {
+        ToStartScreen();
+        Run("pause");
+        LocalNotification[] scheduled = NotificationServices.scheduledLocalNotifications;
+        Assert.Single(scheduled);
+        Assert.Contains(new[] { "asleep", "Wake your", "forget", "bored" }, scheduled[0].alertBody.Contains);
+        Run("resume");
+        Assert.Empty(NotificationServices.scheduledLocalNotifications);
+        Run("click Options", "wait 0.1", "click NotificationCheckBox", "pause");
+        Assert.Empty(NotificationServices.scheduledLocalNotifications);
+    }
+
+    [Fact]
+    public void AnAchievementIsDoneOnceEvenAfterARestart()
+    {
+        ToStartScreen();
+        AchievementManager.Instance.PushTheCat(AchievementManager.CatPosition.EPISODE_SCREEN);
+        AchievementManager.Instance.PushTheCat(AchievementManager.CatPosition.EPISODE_SCREEN);
+        AchievementManager.Instance.PushTheCat(AchievementManager.CatPosition.LEVEL);
+        Assert.True(Count("wakethecat.happykitty") == 1 && Count("wakethecat.sleepy") == 1);
+        Restart();
+        ToStartScreen();
+        AchievementManager.Instance.PushTheCat(AchievementManager.CatPosition.EPISODE_SCREEN);
+        Run("wait 0.1");
+        Assert.Equal(0, Count("wakethecat.happykitty"));
+        Assert.True(PlayerPrefs.HasKey("achievement_com.zalrizo.wakethecat.sleepy"));
+        Assert.False(Drawn("AchievementScreen"));
+    }
+
+    [Fact]
+    public void GameScreenDataAddsReplacesReadsAndCopies()
+    {
+        GameScreenData data = new GameScreenData();
+        data.AddData<int>("n", 1);
+        data.AddData<int>("n", 2);
+        data.TryAddData<int>("n", 3);
+        data.TryAddData<string>("s", "a");
+        GameScreenData copy = new GameScreenData(data);
+        data.AddData<int>("n", 4);
+
+        Assert.Equal(2, copy.TryGetData<int>("n"));
+        Assert.Equal("a", copy.TryGetData<string>("s"));
+        Assert.Equal(0, copy.TryGetData<int>("missing"));
+        Assert.Null(copy.TryGetData<string>("n"));
+        Assert.True(copy.HasData<int>("n") && !copy.HasData<int>("missing"));
+        Assert.Equal(4, data.TryGetData<int>("n"));
+    }
+
+    [Fact]
+    public void OptionsRoundTripThroughPlayerPrefs()
+    {
+        OptionsManager fresh = new OptionsManager();
+        fresh.LoadOptions();
+        Assert.True(fresh.mSoundOn && fresh.mMusicOn && fresh.mNotificationsOn && !fresh.mLevelsOpened && !fresh.mTimerUnlocked);
+
+        fresh.mSoundOn = false;
+        fresh.mLevelsOpened = true;
+        fresh.mLastHintUseTime = 123456789.25;
+        fresh.SaveOptions();
+        Host.Reset();
+        OptionsManager loaded = new OptionsManager();
+        loaded.LoadOptions();
+        Assert.True(!loaded.mSoundOn && loaded.mMusicOn && loaded.mLevelsOpened && !loaded.mTimerUnlocked);
+        Assert.Equal(123456789.25, loaded.mLastHintUseTime);
+    }
+
+    [Fact]
+    public void YesNoDialogAnswersOnPressAndReleaseAndHides()
+    {
+        ToStartScreen();
+        YesNoDialog dialog = Object.FindObjectOfType(typeof(YesNoDialog)) as YesNoDialog;
+        string answers = "";
+        dialog.OnButtonClickBegin += _yes => answers += "begin " + _yes + (dialog.Active ? " shown; " : " hidden; ");
+        dialog.OnButtonClick += _yes => answers += "click " + _yes + (dialog.Active ? " shown" : " hidden");
+        dialog.SetData("Question?");
+        dialog.SetActive(true);
+        Run("wait 0.1");
+        Assert.True(dialog.Active);
+        Assert.Contains(Host.Drawn, _d => _d.Object == "message" && _d.Content == "Question?");
+        Run("press no", "release no", "wait 0.1");
+        Assert.Equal("begin False shown; click False hidden", answers);
+        Assert.False(dialog.Active || Drawn("message"));
+        Assert.Equal("StartScreen", ScreenName);
+    }
+
+    [Fact]
+    public void DisabledButtonDoesNotClick()
+    {
+        ToStartScreen();
+        GameObject.Find("Options").GetComponent<GuiButton>().SetEnabled(false);
+        Run("click Options", "wait 0.1");
+        Assert.Equal("StartScreen", ScreenName);
+        Assert.Contains(Host.Drawn, _d => _d.Object == "Options" && _d.Alpha < 1f);
+    }
+}
