@@ -264,6 +264,8 @@ public static class Commands
         {
             Host.MouseUp(_at);
             Host.Frame();
+            // one more frame, so that a screen the click opened has drawn itself
+            Host.Frame();
         }
     }
 
