@@ -552,6 +552,12 @@ public partial class MainMenuManager : MonoBehaviour
 
 	private void StartCurRoomAnims(bool _immediate)
 	{
+		// The start screen's view (room 0) has no decorations, yet a tap on its kitten restarts them.
+		if (mCurRoomAnims == null)
+		{
+			return;
+		}
+		
 		foreach (RoomAnimSet animSet in mCurRoomAnims.mAnimSets)
 		{
 			animSet.Start(_immediate);
