@@ -108,14 +108,16 @@ public static class Scenes
     }
 
     /// <summary>The menu rooms: rooms 1 to 6 sit 60 degrees apart around the menu camera's
-    /// pivot, room 0 is the start screen's view; a door in each room that has an episode.</summary>
+    /// pivot, room 0 is the start screen's view with the menu kitten beside the menu buttons; a
+    /// door in each room that has an episode. The camera turns on the pivot, so a neighbouring
+    /// room (its door, the kitten) is out of view, never under Left or Right.</summary>
     static void MainMenu()
     {
         GameObject menu = new GameObject("MainMenu");
         menu.SetActive(false);
         MainMenuManager manager = menu.AddComponent<MainMenuManager>();
-        GameObject pivot = Child(menu, "CameraPivot", Vector3.zero);
-        Camera camera = Child(pivot, "MenuCamera", new Vector3(0f, 2f, -8f)).AddComponent<Camera>();
+        GameObject pivot = Child(menu, "CameraPivot", new Vector3(-4f, 0f, -10f));
+        Camera camera = Child(pivot, "MenuCamera", new Vector3(0f, 2f, 0f)).AddComponent<Camera>();
         camera.enabled = false;
 
         GameObject kittenParent = Child(menu, "KittenPivot", Vector3.zero);
@@ -138,7 +140,7 @@ public static class Scenes
         for (int i = 0; i <= 6; i++)
         {
             float angle = i * 60f * Mathf.Deg2Rad;
-            GameObject room = Child(menu, i == 0 ? "MenuRoom" : "room" + i, new Vector3(Mathf.Sin(angle), 0f, Mathf.Cos(angle)) * 10f);
+            GameObject room = Child(menu, i == 0 ? "MenuRoom" : "room" + i, pivot.transform.localPosition + new Vector3(Mathf.Sin(angle), 0f, Mathf.Cos(angle)) * 12f);
             room.transform.localRotation = Quaternion.Euler(0f, i * 60f, 0f);
             rooms.Add(room);
             if (i == 0 || i > levels.Episodes.Count)
