@@ -348,7 +348,8 @@ namespace UnityEngine
                 foreach (string clip in _value.Split(','))
                 {
                     string[] parts = clip.Split(':');
-                    anim.AddClip(new AnimationClip { name = parts[0].Trim(), length = float.Parse(parts[1], CultureInfo.InvariantCulture) }, parts[0].Trim());
+                    anim.AddClip(new AnimationClip { name = parts[0].Trim(), length = float.Parse(parts[1], CultureInfo.InvariantCulture),
+                        mEndScale = parts.Length > 2 ? float.Parse(parts[2], CultureInfo.InvariantCulture) : (float?)null }, parts[0].Trim());
                 }
                 return;
             }

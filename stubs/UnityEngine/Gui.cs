@@ -52,7 +52,8 @@ namespace UnityEngine
 
         static void Record(string _kind, Rect _rect, string _content)
         {
-            if (Event.current != null && Event.current.type == EventType.Repaint)
+            // An empty rect shows nothing, so it is not recorded.
+            if (Event.current != null && Event.current.type == EventType.Repaint && _rect.width != 0 && _rect.height != 0)
                 Host.Drawn.Add(new Drawing { Object = sCaller, Kind = _kind, Rect = _rect, Content = _content, Alpha = color.a });
         }
 

@@ -1,9 +1,10 @@
 // Stand-in for Unity's legacy Animation component, audio and particle emitters. A clip has a
-// name and a length and nothing else: playing it only moves its time on (with Time.timeScale),
-// a Once clip stops at its length, ClampForever holds, Loop goes on. An AudioSource plays for its
-// clip's length (a looping one until stopped); each start, and each stop asked of a playing source,
-// is logged. Left out: curves and what they animate, blending weights, sound output, 3D sound,
-// particle simulation.
+// name and a length and nothing else (a prefab's clip may also give the uniform scale its last
+// key leaves the object at, set when the clip reaches its length): playing it only moves its time
+// on (with Time.timeScale), a Once clip stops at its length, ClampForever holds, Loop goes on. An
+// AudioSource plays for its clip's length (a looping one until stopped); each start, and each stop
+// asked of a playing source, is logged. Left out: other curves and what they animate, blending
+// weights, sound output, 3D sound, particle simulation.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -17,6 +18,7 @@ namespace UnityEngine
     {
         public float length { get; set; }
         public WrapMode wrapMode;
+        internal float? mEndScale;
     }
 
     public class AnimationState
@@ -149,6 +151,8 @@ namespace UnityEngine
             foreach (AnimationState s in mStates.Where(_s => _s.mPlaying).ToArray())
             {
                 s.time += _dt * s.speed;
+                if (s.time >= s.length && s.clip.mEndScale.HasValue)
+                    transform.localScale = Vector3.one * s.clip.mEndScale.Value;
                 WrapMode mode = s.wrapMode == WrapMode.Default ? wrapMode : s.wrapMode;
                 if (s.time >= s.length && (mode == WrapMode.Default || mode == WrapMode.Once))
                 {
