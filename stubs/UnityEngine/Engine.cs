@@ -46,12 +46,6 @@ namespace UnityEngine
             get { return true; }
         }
 
-        /// <summary>Loads at the end of the frame.</summary>
-        public static void LoadLevel(string _name)
-        {
-            Host.BeginLoad(_name, false);
-        }
-
         /// <summary>Loads over a few frames; the AsyncOperation tells when it is done.</summary>
         public static AsyncOperation LoadLevelAsync(string _name)
         {
@@ -231,14 +225,7 @@ namespace UnityEngine
                 Save();
         }
 
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
-        }
-
         public static void SetInt(string _key, int _value) { Set(_key, _value.ToString(CultureInfo.InvariantCulture)); }
-        public static void SetFloat(string _key, float _value) { Set(_key, _value.ToString("R", CultureInfo.InvariantCulture)); }
         public static void SetString(string _key, string _value) { Set(_key, _value ?? ""); }
 
         public static int GetInt(string _key, int _default = 0)
@@ -246,13 +233,6 @@ namespace UnityEngine
             string v;
             int i;
             return Values.TryGetValue(_key, out v) && int.TryParse(v, NumberStyles.Integer, CultureInfo.InvariantCulture, out i) ? i : _default;
-        }
-
-        public static float GetFloat(string _key, float _default = 0f)
-        {
-            string v;
-            float f;
-            return Values.TryGetValue(_key, out v) && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out f) ? f : _default;
         }
 
         public static string GetString(string _key, string _default = "")

@@ -34,14 +34,9 @@ namespace UnityEngine
         }
     }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-
     public class GUIStyle
     {
         public Font font;
-        public int fontSize;
-        public TextAnchor alignment;
-        public bool wordWrap;
     }
 
     public static class GUI
@@ -136,20 +131,17 @@ namespace UnityEngine
         Dictionary<string, Vector2> mScales = new Dictionary<string, Vector2>();
 
         public Color color = Color.white;
-        public Texture mainTexture;
         public int renderQueue = 2000;
 
         public void SetTextureOffset(string _name, Vector2 _offset) { mOffsets[_name] = _offset; }
         public Vector2 GetTextureOffset(string _name) { Vector2 v; return mOffsets.TryGetValue(_name, out v) ? v : Vector2.zero; }
         public void SetTextureScale(string _name, Vector2 _scale) { mScales[_name] = _scale; }
-        public Vector2 GetTextureScale(string _name) { Vector2 v; return mScales.TryGetValue(_name, out v) ? v : Vector2.one; }
     }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
         public TouchPhase phase;
     }
@@ -164,11 +156,6 @@ namespace UnityEngine
 
         public static Vector3 mousePosition;
         public static Touch[] touches = new Touch[0];
-
-        public static int touchCount
-        {
-            get { return touches.Length; }
-        }
 
         public static bool GetKeyDown(KeyCode _key)
         {

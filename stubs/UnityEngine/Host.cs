@@ -443,10 +443,5 @@ namespace UnityEngine
         public Rect Rect;
         public string Content;
         public float Alpha;
-
-        public override string ToString()
-        {
-            return string.Format("{0} {1} {2} {3}", Object, Kind, Rect, Content);
-        }
     }
 }

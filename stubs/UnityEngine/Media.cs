@@ -32,11 +32,6 @@ namespace UnityEngine
         public int layer;
         public AnimationBlendMode blendMode;
         public WrapMode wrapMode;
-        public bool enabled
-        {
-            get { return mPlaying; }
-            set { mPlaying = value; }
-        }
 
         public float length
         {
@@ -100,11 +95,6 @@ namespace UnityEngine
             return true;
         }
 
-        public void CrossFade(string _name)
-        {
-            Play(_name);
-        }
-
         public void CrossFade(string _name, float _fadeLength)
         {
             Play(_name);
@@ -134,16 +124,6 @@ namespace UnityEngine
                 s.time = 0f;
             }
             mQueued.Clear();
-        }
-
-        public void Stop(string _name)
-        {
-            AnimationState s = this[_name];
-            if (s != null)
-            {
-                s.mPlaying = false;
-                s.time = 0f;
-            }
         }
 
         internal void Advance(float _dt)
@@ -191,7 +171,6 @@ namespace UnityEngine
 
         public AudioClip clip;
         public bool loop;
-        public float volume = 1f;
         public float time;
 
         public bool isPlaying
@@ -239,7 +218,6 @@ namespace UnityEngine
 
     public struct Particle
     {
-        public Vector3 position;
     }
 
     public class ParticleEmitter : Component

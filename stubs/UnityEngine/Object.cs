@@ -45,11 +45,6 @@ namespace UnityEngine
             return !(_a == _b);
         }
 
-        public static implicit operator bool(Object _o)
-        {
-            return _o != null;
-        }
-
         public override bool Equals(object _o)
         {
             return _o is Object && this == (Object)_o;
@@ -74,14 +69,6 @@ namespace UnityEngine
             return Prefab.Build(prefab.mPrefabSource);
         }
 
-        public static Object Instantiate(Object _original, Vector3 _position, Quaternion _rotation)
-        {
-            GameObject go = (GameObject)Instantiate(_original);
-            go.transform.position = _position;
-            go.transform.rotation = _rotation;
-            return go;
-        }
-
         public static void Destroy(Object _object)
         {
             Destroy(_object, 0f);
@@ -91,11 +78,6 @@ namespace UnityEngine
         {
             if (_object != null)
                 Host.ScheduleDestroy(_object, Time.time + _delay);
-        }
-
-        public static void DestroyImmediate(Object _object)
-        {
-            Host.DestroyNow(_object);
         }
 
         public static void DontDestroyOnLoad(Object _object)
@@ -130,8 +112,6 @@ namespace UnityEngine
         public int layer;
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string _name)
         {
             name = _name;
@@ -151,16 +131,6 @@ namespace UnityEngine
         public Transform transform
         {
             get { return (Transform)mComponents[0]; }
-        }
-
-        public GameObject gameObject
-        {
-            get { return this; }
-        }
-
-        public bool activeSelf
-        {
-            get { return mActiveSelf; }
         }
 
         public bool activeInHierarchy
@@ -234,11 +204,6 @@ namespace UnityEngine
             return GetComponentsInChildren<T>().FirstOrDefault();
         }
 
-        public Component GetComponentInChildren(Type _type)
-        {
-            return Collect(transform, false).FirstOrDefault(_c => _type.IsInstanceOfType(_c));
-        }
-
         public T[] GetComponentsInChildren<T>() where T : class
         {
             return GetComponentsInChildren<T>(false);
@@ -272,19 +237,9 @@ namespace UnityEngine
             Deliver(new[] { this }, _method, _value, _options);
         }
 
-        public void SendMessage(string _method, SendMessageOptions _options)
-        {
-            SendMessage(_method, null, _options);
-        }
-
         public void BroadcastMessage(string _method, object _value = null, SendMessageOptions _options = SendMessageOptions.RequireReceiver)
         {
             Deliver(Collect(transform, false).Select(_c => _c.gameObject).Distinct().ToArray(), _method, _value, _options);
-        }
-
-        public void BroadcastMessage(string _method, SendMessageOptions _options)
-        {
-            BroadcastMessage(_method, null, _options);
         }
 
         static void Deliver(GameObject[] _targets, string _method, object _value, SendMessageOptions _options)
@@ -301,7 +256,6 @@ namespace UnityEngine
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Collider collider { get { return GetComponent<Collider>(); } }
         public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-        public Camera camera { get { return GetComponent<Camera>(); } }
     }
 
     public class Component : Object
@@ -318,7 +272,6 @@ namespace UnityEngine
 
         public string tag
         {
-            get { return gameObject.tag; }
             set { gameObject.tag = value; }
         }
 
@@ -326,19 +279,11 @@ namespace UnityEngine
         public Renderer renderer { get { return gameObject.renderer; } }
         public Collider collider { get { return gameObject.collider; } }
         public Rigidbody rigidbody { get { return gameObject.rigidbody; } }
-        public Camera camera { get { return gameObject.camera; } }
 
         public T GetComponent<T>() where T : class { return gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type _type) { return gameObject.GetComponent(_type); }
         public T[] GetComponents<T>() where T : class { return gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() where T : class { return gameObject.GetComponentInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>() where T : class { return gameObject.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool _includeInactive) where T : class { return gameObject.GetComponentsInChildren<T>(_includeInactive); }
-
-        public void SendMessage(string _method, object _value = null, SendMessageOptions _options = SendMessageOptions.RequireReceiver)
-        {
-            gameObject.SendMessage(_method, _value, _options);
-        }
 
         public void BroadcastMessage(string _method, object _value = null, SendMessageOptions _options = SendMessageOptions.RequireReceiver)
         {
@@ -440,19 +385,12 @@ namespace UnityEngine
 
         public Vector3 right
         {
-            get { return rotation * Vector3.right; }
             set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
-        }
-
-        public Vector3 up
-        {
-            get { return rotation * Vector3.up; }
         }
 
         public Vector3 forward
         {
             get { return rotation * Vector3.forward; }
-            set { rotation = Quaternion.LookRotation(value); }
         }
 
         public Vector3 TransformPoint(Vector3 _point)
@@ -474,26 +412,6 @@ namespace UnityEngine
                 if (t == _parent)
                     return true;
             return false;
-        }
-
-        public void LookAt(Transform _target)
-        {
-            rotation = Quaternion.LookRotation(_target.position - position);
-        }
-
-        public void Translate(Vector3 _translation)
-        {
-            position += rotation * _translation;
-        }
-
-        public void Rotate(float _x, float _y, float _z)
-        {
-            localRotation = localRotation * Quaternion.Euler(_x, _y, _z);
-        }
-
-        public int childCount
-        {
-            get { return mChildren.Count; }
         }
 
         public int GetChildCount()

@@ -100,24 +100,16 @@ namespace UnityEngine
         public Material material
         {
             get { return mMaterial ?? (mMaterial = new Material { name = name + " (Instance)" }); }
-            set { mMaterial = value; }
         }
 
         public Material[] materials
         {
             get { return new[] { material }; }
         }
-
-        public Bounds bounds
-        {
-            get { return new Bounds(transform.position, transform.lossyScale); }
-        }
     }
 
     public class PhysicMaterial : Object
     {
-        public PhysicMaterial() { }
-
         public PhysicMaterial(string _name)
         {
             name = _name;
@@ -129,22 +121,12 @@ namespace UnityEngine
         public Collider collider;
         public Vector3 point;
         public float distance;
-
-        public Transform transform
-        {
-            get { return collider == null ? null : collider.transform; }
-        }
     }
 
     public class Collision
     {
         public Collider collider;
         public Vector3 relativeVelocity;
-
-        public GameObject gameObject
-        {
-            get { return collider.gameObject; }
-        }
     }
 
     public class Collider : Component
@@ -200,28 +182,14 @@ namespace UnityEngine
         }
     }
 
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-
     public class Rigidbody : Component
     {
         internal HashSet<Collider> mTouching = new HashSet<Collider>();
 
         public Vector3 velocity;
         public float drag;
-        public float mass = 1f;
         public bool useGravity = true;
         public bool isKinematic;
-
-        public void AddForce(Vector3 _force, ForceMode _mode = ForceMode.Force)
-        {
-            switch (_mode)
-            {
-                case ForceMode.Force: velocity += _force / mass * Time.deltaTime; break;
-                case ForceMode.Acceleration: velocity += _force * Time.deltaTime; break;
-                case ForceMode.Impulse: velocity += _force / mass; break;
-                default: velocity += _force; break;
-            }
-        }
     }
 
     public static class LayerMask
@@ -238,11 +206,6 @@ namespace UnityEngine
                 index = sLayers.Count - 1;
             }
             return index;
-        }
-
-        public static string LayerToName(int _layer)
-        {
-            return _layer < sLayers.Count ? sLayers[_layer] : "";
         }
     }
 
