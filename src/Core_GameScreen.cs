@@ -4,10 +4,9 @@ using System;
 public partial class Core : MonoBehaviour
 {
     /// <summary>
-    /// The game screen's exits: a restart loads the level again, a level change opens the
-    /// episode's level picker, a skip goes on as the level result's "next" does, a quit goes to
-    /// the start screen. Otherwise the level ended: a win is scored and kept and shows the level
-    /// result, a loss shows the final result.
+    /// The game screen's exits: a restart loads the level again, a level change and a skip go on
+    /// as the level result's "levelsSelect" and "next" do. Otherwise the level ended: a win is
+    /// scored and kept and shows the level result, a loss shows the final result.
     /// </summary>
     void GameScreenDone(GameScreenData _screenData)
     {
@@ -18,27 +17,12 @@ public partial class Core : MonoBehaviour
             return;
         }
 
-        if (_screenData.TryGetData<bool>("changeLevel"))
-        {
-            mLevelManager.UnloadCurLevel();
-            _screenData.AddData<Episode>("episode", mLevels.Episodes[mCurEpisode]);
-            _screenData.AddData<int>("curEpisode", mCurEpisode);
-            LoadStartScreen(_screenData, "select_level");
-            return;
-        }
-
-        if (_screenData.TryGetData<bool>("skip"))
+        bool changeLevel = _screenData.TryGetData<bool>("changeLevel");
+        if (changeLevel || _screenData.TryGetData<bool>("skip"))
         {
             _screenData.AddData("replay", false);
-            _screenData.AddData("levels", false);
+            _screenData.AddData("levels", changeLevel);
             LevelResultScreenDone(_screenData);
-            return;
-        }
-
-        if (_screenData.TryGetData<bool>("quit"))
-        {
-            mLevelManager.UnloadCurLevel();
-            LoadStartScreen(_screenData, "main_menu");
             return;
         }
 

@@ -158,22 +158,14 @@ public class GameManager : MonoBehaviour
     {
         mLevelEnded = false;
 
-        mRavel = GetComponentInChildren<Ravel>();
-        if (mRavel == null)
-        {
-            mRavel = FindObjectOfType(typeof(Ravel)) as Ravel;
-        }
+        mRavel = FindObjectOfType(typeof(Ravel)) as Ravel;
         if (mRavel == null)
         {
             Debug.LogError("Can't find Ravel Object on Level!");
             return;
         }
 
-        mKitten = GetComponentInChildren<Kitten>();
-        if (mKitten == null)
-        {
-            mKitten = FindObjectOfType(typeof(Kitten)) as Kitten;
-        }
+        mKitten = FindObjectOfType(typeof(Kitten)) as Kitten;
         if (mKitten != null)
         {
             mKitten.mOnRavel = OnKittenRavel;
