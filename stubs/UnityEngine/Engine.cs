@@ -49,7 +49,7 @@ namespace UnityEngine
         /// <summary>Loads over a few frames; the AsyncOperation tells when it is done.</summary>
         public static AsyncOperation LoadLevelAsync(string _name)
         {
-            return Host.BeginLoad(_name, true);
+            return Host.BeginLoad(_name);
         }
 
         public static void Quit()

@@ -81,28 +81,23 @@ namespace UnityEngine
         {
             Record("texture", _rect, _texture == null ? "" : _texture.name);
         }
-
-        internal static void RecordTexture(Rect _rect, Texture _texture)
-        {
-            DrawTexture(_rect, _texture);
-        }
     }
 
     public static class Graphics
     {
         public static void DrawTexture(Rect _rect, Texture _texture, Material _mat)
         {
-            GUI.RecordTexture(_rect, _texture);
+            GUI.DrawTexture(_rect, _texture);
         }
 
         public static void DrawTexture(Rect _rect, Texture _texture, Rect _source, int _l, int _r, int _t, int _b, Material _mat)
         {
-            GUI.RecordTexture(_rect, _texture);
+            GUI.DrawTexture(_rect, _texture);
         }
 
         public static void DrawTexture(Rect _rect, Texture _texture, Rect _source, int _l, int _r, int _t, int _b, Color _color, Material _mat)
         {
-            GUI.RecordTexture(_rect, _texture);
+            GUI.DrawTexture(_rect, _texture);
         }
     }
 

@@ -68,8 +68,6 @@ namespace UnityEngine
             Time.timeScale = 1f;
             Time.frameCount = 0;
             Application.loadedLevelName = "";
-            Physics.Clear();
-            Social.Clear();
             NotificationServices.CancelAllLocalNotifications();
         }
 
@@ -138,7 +136,7 @@ namespace UnityEngine
         public static void Pause(bool _pause)
         {
             foreach (MonoBehaviour b in Behaviours(true))
-                Call(b, "OnApplicationPause", _pause, true);
+                Call(b, "OnApplicationPause", _pause);
         }
 
         // --- frames ------------------------------------------------------------------------
@@ -162,11 +160,11 @@ namespace UnityEngine
             StartPending();
             Physics.Step(Time.deltaTime);
             foreach (MonoBehaviour b in Behaviours(false))
-                Call(b, "Update", null, false);
+                Call(b, "Update", null);
             foreach (Animation a in Components<Animation>())
                 a.Advance(Time.deltaTime);
             foreach (MonoBehaviour b in Behaviours(false))
-                Call(b, "LateUpdate", null, false);
+                Call(b, "LateUpdate", null);
             Gui();
             foreach (AudioSource s in Components<AudioSource>())
                 s.Advance(FrameTime);
@@ -187,7 +185,7 @@ namespace UnityEngine
                     if (b.mStarted || b.mDestroyed)
                         continue;
                     b.mStarted = true;
-                    Call(b, "Start", null, false);
+                    Call(b, "Start", null);
                 }
             }
         }
@@ -223,7 +221,7 @@ namespace UnityEngine
             GUI.depth = _b.mGuiDepth;
             GUI.color = Color.white;
             GUI.sCaller = _b.name;
-            Call(_b, "OnGUI", null, false);
+            Call(_b, "OnGUI", null);
             _b.mGuiDepth = GUI.depth;
         }
 
@@ -252,10 +250,10 @@ namespace UnityEngine
             sObjects.RemoveAll(_g => _g.mDestroyed);
         }
 
-        internal static AsyncOperation BeginLoad(string _scene, bool _async)
+        internal static AsyncOperation BeginLoad(string _scene)
         {
             Debug.Log("Loading level " + _scene);
-            AsyncOperation op = new AsyncOperation { mScene = _scene, mFrames = _async ? 0 : 2 };
+            AsyncOperation op = new AsyncOperation { mScene = _scene };
             sLoads.Add(op);
             return op;
         }
@@ -303,19 +301,19 @@ namespace UnityEngine
             return found;
         }
 
-        internal static bool Call(MonoBehaviour _b, string _name, object _arg, bool _withArg)
+        internal static bool Call(MonoBehaviour _b, string _name, object _arg)
         {
             if (_b.mDestroyed)
                 return false;
             MethodInfo m = Method(_b.GetType(), _name);
             if (m == null)
                 return false;
-            object[] args = m.GetParameters().Length == 0 ? null : new[] { _withArg ? _arg : null };
+            object[] args = m.GetParameters().Length == 0 ? null : new[] { _arg };
             try
             {
                 m.Invoke(_b, args);
             }
-            catch (TargetInvocationException e) when (!(e.InnerException is HostStop))
+            catch (TargetInvocationException e)
             {
                 Debug.LogError(e.InnerException.GetType().Name + ": " + e.InnerException.Message + " in " + _b.GetType().Name + "." + _name + "\n" + e.InnerException.StackTrace);
                 if (ThrowErrors)
@@ -339,10 +337,10 @@ namespace UnityEngine
             if (!_b.mAwoken)
             {
                 _b.mAwoken = true;
-                Call(_b, "Awake", null, false);
+                Call(_b, "Awake", null);
             }
             if (_b.enabled && !_b.mDestroyed)
-                Call(_b, "OnEnable", null, false);
+                Call(_b, "OnEnable", null);
         }
 
         /// <summary>Runs a change of active flags or parents, then Awake/OnEnable or OnDisable
@@ -361,7 +359,7 @@ namespace UnityEngine
                 if (now && !before[b])
                     Wake(b);
                 else if (!now && before[b] && b.enabled && b.mAwoken)
-                    Call(b, "OnDisable", null, false);
+                    Call(b, "OnDisable", null);
             }
         }
 
@@ -385,7 +383,7 @@ namespace UnityEngine
             MonoBehaviour mb = _b as MonoBehaviour;
             if (mb == null || !mb.mAwoken || !mb.gameObject.activeInHierarchy)
                 return;
-            Call(mb, _b.enabled ? "OnEnable" : "OnDisable", null, false);
+            Call(mb, _b.enabled ? "OnEnable" : "OnDisable", null);
         }
 
         internal static void ScheduleDestroy(Object _o, float _time)
@@ -426,13 +424,11 @@ namespace UnityEngine
             if (b != null && b.mAwoken && !b.mDestroyed)
             {
                 if (b.enabled && b.gameObject.activeInHierarchy)
-                    Call(b, "OnDisable", null, false);
-                Call(b, "OnDestroy", null, false);
+                    Call(b, "OnDisable", null);
+                Call(b, "OnDestroy", null);
             }
             _c.mDestroyed = true;
         }
-
-        internal class HostStop : Exception { }
     }
 
     /// <summary>One draw of the last repaint: who drew it, what, and where (GUI coordinates).</summary>

@@ -247,7 +247,7 @@ namespace UnityEngine
             bool received = false;
             foreach (GameObject go in _targets)
                 foreach (MonoBehaviour b in go.mComponents.OfType<MonoBehaviour>().ToArray())
-                    received |= Host.Call(b, _method, _value, true);
+                    received |= Host.Call(b, _method, _value);
             if (!received && _options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + _method + " has no receiver!");
         }

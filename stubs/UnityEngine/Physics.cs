@@ -235,10 +235,6 @@ namespace UnityEngine
             return hits.ToArray();
         }
 
-        internal static void Clear()
-        {
-        }
-
         internal static void Step(float _dt)
         {
             if (_dt <= 0f)

@@ -42,10 +42,6 @@ namespace UnityEngine
             if (_callback != null)
                 _callback(false);
         }
-
-        internal static void Clear()
-        {
-        }
     }
 
     public class LocalNotification
