@@ -160,11 +160,10 @@ public static class Scenes
     }
 
     /// <summary>A level: the GameManager with the kitten, the ravel, the floor and the drag
-    /// effect. The camera looks at the floor around the origin; the kitten sits ahead of the
+    /// effect. The camera starts over the ravel; the kitten sits ahead of the
     /// ravel, and behind the ravel the floor ends.</summary>
     static void Level()
     {
-        GameObject.Find("GameCamera").transform.position = Vector3.zero;
         GameObject level = new GameObject("Level");
         level.SetActive(false);
         GameManager manager = level.AddComponent<GameManager>();
@@ -186,8 +185,8 @@ public static class Scenes
         anims.mCatLocation = AchievementManager.CatPosition.LEVEL;
         anims.mAnimationDatas = new List<AnimationManager.AnimationData>
         {
-            new AnimationManager.AnimationData { mId = "sleep", mState = AnimationManager.State.IDLE, mWeight = 1f },
-            new AnimationManager.AnimationData { mId = "catch", mState = AnimationManager.State.ON_TRIGGER_ENTER, mWeight = 1f },
+            new AnimationManager.AnimationData { mId = "sleep", mState = AnimationManager.State.IDLE, mWeight = 1f, mWithHeadRotation = true },
+            new AnimationManager.AnimationData { mId = "catch", mState = AnimationManager.State.ON_TRIGGER_ENTER, mWeight = 1f, mWithHeadRotation = true },
             new AnimationManager.AnimationData { mId = "loss", mState = AnimationManager.State.ON_TRIGGER_EXIT, mWeight = 1f },
         };
 

@@ -178,10 +178,13 @@ public class GameManager : MonoBehaviour
             mCameraMover = core.mCameraObject.GetComponentInChildren<CameraMover>();
         }
 
-        // The camera starts each try from where the level put it.
+        // The camera follows the ravel on x and z, so each try starts over the ravel's start, at
+        // the camera's height.
         if (mGameCamera != null)
         {
-            mGameCamera.SetData(mRavel, mGameCamera.transform.position, mFloatZone);
+            Vector3 start = mRavel.transform.position;
+            start.y = mGameCamera.transform.position.y;
+            mGameCamera.SetData(mRavel, start, mFloatZone);
             mGameCamera.mOnLossRavel = OnLossRavel;
         }
         if (mCameraMover != null)

@@ -62,11 +62,14 @@ public class LevelTests : GameTest
         ToLevel();
         Assert.Equal(" 0", Text("ravelsCount"));
         Transform camera = GameObject.Find("GameCamera").transform;
+        Transform kitten = GameObject.Find("Kitten").transform;
+        Assert.Equal(180f, kitten.eulerAngles.y, 1);
         Run("drag Floor 400 0", "wait 2");
         Assert.Equal(-6f, camera.position.x, 2);
 
         Run("drag Ravel 0 100", "wait 0.5");
         Assert.Equal(" 1", Text("ravelsCount"));
+        Assert.True(kitten.eulerAngles.y < 175f);
         Assert.True(camera.position.x > -1f && camera.position.z > 0f);
         Run("wait 1");
         Assert.True(Kitten.IsPlaying("catch") && Logged("KittenRavelGet plays"));
@@ -143,8 +146,9 @@ public class LevelTests : GameTest
 
         Run("click replay", "wait 4", "key menu", "wait 1", "click replay", "wait 4");
         Assert.Equal(3, Host.Log.Count(_l => _l == "Loading level hall_1"));
-        Run("key menu", "wait 1", "click skip", "wait 4");
+        Run("drag Floor 400 0", "key menu", "wait 1", "click skip", "wait 4");
         Assert.Equal("hall_2", Application.loadedLevelName);
+        Assert.Equal(new Vector3(0f, 0f, -4f), GameObject.Find("GameCamera").transform.position);
         Run("key menu", "wait 1", "click levelSelect", "wait 4");
         Assert.Equal("LevelsScreen", ScreenName);
     }
