@@ -82,6 +82,7 @@ public static class Scenes
         eye.AddComponent<AudioListener>();
         eye.AddComponent<AudioSource>();
         eye.AddComponent<AudioSource>();
+        eye.AddComponent<AudioSource>();
         eye.AddComponent<AudioSource>().loop = true;
         camera.AddComponent<GameCamera>();
         camera.AddComponent<CameraMover>();
@@ -224,6 +225,8 @@ public static class Commands
             case "key":
                 Host.Key(words[1] == "menu" ? KeyCode.Menu : KeyCode.Escape);
                 Host.Frame();
+                // one more frame, as for a click
+                Host.Frame();
                 break;
             case "pause":
             case "resume":
@@ -240,7 +243,12 @@ public static class Commands
                 string name = string.Join(" ", words.Skip(1).Take(words[0] == "drag" ? words.Length - 3 : words.Length - 1));
                 bool solid;
                 if (!Find(name, out at, out solid))
-                    return new[] { "nothing named " + name + " is shown" };
+                {
+                    // a held element that has gone away is released where it was pressed
+                    if (words[0] != "release" || sPressedAt == null)
+                        return new[] { "nothing named " + name + " is shown" };
+                    at = sPressedAt.Value;
+                }
                 if (words[0] == "drag")
                     Drag(at, new Vector2(number(words.Length - 2), number(words.Length - 1)));
                 else
@@ -252,8 +260,11 @@ public static class Commands
         return new string[0];
     }
 
+    static Vector2? sPressedAt;
+
     static void Click(Vector2 _at, bool _press, bool _release, bool _touch = false)
     {
+        sPressedAt = _release ? (Vector2?)null : _at;
         if (_press)
         {
             if (_touch)

@@ -89,6 +89,7 @@ public class LevelTests : GameTest
         Assert.Equal((1300 + int.Parse(Text("timeScore"))).ToString(), Text("resultScore"));
         Assert.True(Drawn("star3") && Drawn("newRecord") && Drawn("next"));
         Assert.Equal(3, Host.Log.Count(_l => _l.Contains("Star plays")));
+        Assert.True(Logged("HiScores plays"));
         Assert.True(Host.Log.FindIndex(_l => _l.Contains("ScoresSound plays")) < Host.Log.FindIndex(_l => _l.Contains("Star plays")));
 
         Run("click replay", "wait 4");

@@ -53,7 +53,7 @@ public class MenuTests : GameTest
         Run("click ResetGame", "wait 0.1", "click no", "click ResetGame", "wait 0.1", "press yes", "wait 2", "release yes");
         Assert.Equal("OptionsScreen", ScreenName);
         Assert.Equal(1, Profile.GetDoneLevelsCount());
-        Run("click ResetGame", "wait 0.1", "press yes", "wait 3.1");
+        Assert.Equal("", Run("click ResetGame", "wait 0.1", "press yes", "wait 3.1", "release yes"));
         Assert.Equal("StartScreen", ScreenName);
         Assert.Equal(0, Profile.GetDoneLevelsCount());
 
@@ -85,8 +85,8 @@ public class MenuTests : GameTest
         ToStartScreen();
         Run("click Credits", "wait 0.1", "click back", "wait 0.1");
         Assert.Equal("StartScreen", ScreenName);
-        Run("click Credits", "wait 0.1", "key escape", "wait 0.1");
-        Assert.Equal("StartScreen", ScreenName);
+        Run("click Credits", "wait 0.1", "key escape");
+        Assert.True(ScreenName == "StartScreen" && Drawn("Play"));
     }
 
     [Fact]
