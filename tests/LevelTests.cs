@@ -252,6 +252,7 @@ public class LevelTests : GameTest
         usedAgo(3475);
         Run("click hint", "wait 0.1");
         Assert.Matches("in 2 min [45] sec\\.", Text("message"));
+        Assert.Equal("GUI/I_ll_ wait", Text("no"));
         Run("click no", "wait 0.1");
         usedAgo(3590);
         Run("click hint", "wait 0.1");
@@ -260,6 +261,7 @@ public class LevelTests : GameTest
         usedAgo(3601);
         Run("click hint", "wait 0.1");
         Assert.Contains("once per hour", Text("message"));
+        Assert.Equal("GUI/No", Text("no"));
     }
 
     [Fact]
