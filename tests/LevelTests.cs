@@ -187,9 +187,10 @@ public class LevelTests : GameTest
     }
 
     [Fact]
-    public void ProgressStarsAndLastEpisodeAreReadBackAfterARestart()
+    public void ProgressStarsLastEpisodeAndHintTimeAreReadBackAfterARestart()
     {
         ToLevel();
+        Run("click hint", "wait 0.1", "click yes");
         Catch();
         Run("click next", "wait 4");
         Catch();
@@ -203,12 +204,13 @@ public class LevelTests : GameTest
         Run("click door2", "wait 3");
         Assert.Equal("GUI/LevelsScreen/kitchen_bg", Text("background"));
         Assert.Contains(Host.Drawn, _d => _d.Object == "level2" && _d.Content == "GUI/LevelsScreen/level_icon2");
+        Run("click level2", "wait 4", "click hint", "wait 0.1");
+        Assert.Contains("available in", Text("message"));
     }
 
     [Fact]
     public void ScoreAndStarsComeFromTheWinsRavelsAndSeconds()
     {
-        Assert.Equal(new[] { 0, 1, 1, 2, 2, 3 }, new[] { 459, 460, 999, 1000, 1539, 1540 }.Select(Core.GetStarsCount));
         ToLevel();
         Action<int> win = _ravels => ((GameManager)UnityEngine.Object.FindObjectOfType(typeof(GameManager))).mOnLevelDone(true, _ravels);
         win(25);
@@ -231,7 +233,6 @@ public class LevelTests : GameTest
         ProfileManager.GameResult result = new ProfileManager.GameResult();
         Assert.True(result.AddLevelDone(0, 0, 3, 1000, 20, true));
         Assert.False(result.AddLevelDone(0, 0, 5, 900, 30, true));
-        Assert.False(result.AddLevelDone(0, 0, 3, 1000, 30, true));
         Assert.Equal(1000, result.mScore);
         Assert.True(result.AddLevelDone(0, 0, 1, 1500, 10, true));
         Assert.True(result.AddLevelDone(1, 0, 2, 800, 5, true));

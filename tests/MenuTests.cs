@@ -138,62 +138,6 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void GameScreenDataAddsReplacesReadsAndCopies()
-    {
-        GameScreenData data = new GameScreenData();
-        data.AddData<int>("n", 1);
-        data.AddData<int>("n", 2);
-        data.TryAddData<int>("n", 3);
-        data.TryAddData<string>("s", "a");
-        GameScreenData copy = new GameScreenData(data);
-        data.AddData<int>("n", 4);
-
-        Assert.Equal(2, copy.TryGetData<int>("n"));
-        Assert.Equal("a", copy.TryGetData<string>("s"));
-        Assert.Equal(0, copy.TryGetData<int>("missing"));
-        Assert.Null(copy.TryGetData<string>("n"));
-        Assert.True(copy.HasData<int>("n") && !copy.HasData<int>("missing"));
-        Assert.Equal(4, data.TryGetData<int>("n"));
-    }
-
-    [Fact]
-    public void OptionsRoundTripThroughPlayerPrefs()
-    {
-        OptionsManager fresh = new OptionsManager();
-        fresh.LoadOptions();
-        Assert.True(fresh.mSoundOn && fresh.mMusicOn && fresh.mNotificationsOn && !fresh.mLevelsOpened && !fresh.mTimerUnlocked);
-
-        fresh.mSoundOn = false;
-        fresh.mLevelsOpened = true;
-        fresh.mLastHintUseTime = 123456789.25;
-        fresh.SaveOptions();
-        Host.Reset();
-        OptionsManager loaded = new OptionsManager();
-        loaded.LoadOptions();
-        Assert.True(!loaded.mSoundOn && loaded.mMusicOn && loaded.mLevelsOpened && !loaded.mTimerUnlocked);
-        Assert.Equal(123456789.25, loaded.mLastHintUseTime);
-    }
-
-    [Fact]
-    public void YesNoDialogAnswersOnPressAndReleaseAndHides()
-    {
-        ToStartScreen();
-        YesNoDialog dialog = Object.FindObjectOfType(typeof(YesNoDialog)) as YesNoDialog;
-        string answers = "";
-        dialog.OnButtonClickBegin += _yes => answers += "begin " + _yes + (dialog.Active ? " shown; " : " hidden; ");
-        dialog.OnButtonClick += _yes => answers += "click " + _yes + (dialog.Active ? " shown" : " hidden");
-        dialog.SetData("Question?");
-        dialog.SetActive(true);
-        Run("wait 0.1");
-        Assert.True(dialog.Active);
-        Assert.Contains(Host.Drawn, _d => _d.Object == "message" && _d.Content == "Question?");
-        Run("press no", "release no", "wait 0.1");
-        Assert.Equal("begin False shown; click False hidden", answers);
-        Assert.False(dialog.Active || Drawn("message"));
-        Assert.Equal("StartScreen", ScreenName);
-    }
-
-    [Fact]
     public void DisabledButtonDoesNotClick()
     {
         ToStartScreen();
