@@ -16,10 +16,8 @@ namespace UnityEngine
     {
         public static float time;
         public static float deltaTime = Host.FrameTime;
-        public static float unscaledDeltaTime = Host.FrameTime;
         public static float timeScale = 1f;
         public static float realtimeSinceStartup;
-        public static int frameCount;
     }
 
     public static class Screen
@@ -242,7 +240,9 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Builds a live hierarchy from a prefab's XML description (see the design).</summary>
+    /// <summary>Builds a live hierarchy from a prefab's XML description: nested GameObject
+    /// elements (name, position, scale, active, tag, layer), and components as elements named by
+    /// type whose attributes set the public field or property of that name.</summary>
     internal static class Prefab
     {
         internal static bool sBuilding;

@@ -66,7 +66,6 @@ namespace UnityEngine
             QuitRequested = false;
             Time.time = 0f;
             Time.timeScale = 1f;
-            Time.frameCount = 0;
             Application.loadedLevelName = "";
             NotificationServices.CancelAllLocalNotifications();
         }
@@ -150,8 +149,6 @@ namespace UnityEngine
 
         public static void Frame()
         {
-            Time.frameCount++;
-            Time.unscaledDeltaTime = FrameTime;
             Time.deltaTime = FrameTime * Time.timeScale;
             Time.time += Time.deltaTime;
             Time.realtimeSinceStartup += FrameTime;

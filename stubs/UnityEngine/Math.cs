@@ -494,12 +494,9 @@ namespace UnityEngine
     {
         private static System.Random s_Rng = new System.Random(Environment.TickCount);
 
-        // In [0, 1]; the float cast can round the top of [0, 1) up to 1.
-        public static float value { get { return (float)s_Rng.NextDouble(); } }
-
         public static float Range(float min, float max)
         {
-            return min + (max - min) * value;
+            return min + (max - min) * (float)s_Rng.NextDouble();
         }
 
         // max is exclusive; returns min when the range is empty.

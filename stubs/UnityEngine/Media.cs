@@ -4,14 +4,15 @@
 // on (with Time.timeScale), a Once clip stops at its length, ClampForever holds, Loop goes on. An
 // AudioSource plays for its clip's length (a looping one until stopped); each start, and each stop
 // asked of a playing source, is logged. Left out: other curves and what they animate, blending
-// weights, sound output, 3D sound, particle simulation.
+// weights, waiting in a queue (PlayQueued plays at once), sound output, 3D sound, particle
+// simulation.
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
     public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-    public enum QueueMode { CompleteOthers, PlayNow }
+    public enum QueueMode { PlayNow }
     public enum AnimationBlendMode { Blend, Additive }
 
     public class AnimationClip : Object
@@ -28,7 +29,6 @@ namespace UnityEngine
         public string name;
         public AnimationClip clip;
         public float time;
-        public float speed = 1f;
         public int layer;
         public AnimationBlendMode blendMode;
         public WrapMode wrapMode;
@@ -42,7 +42,6 @@ namespace UnityEngine
     public class Animation : Behaviour
     {
         List<AnimationState> mStates = new List<AnimationState>();
-        List<AnimationState> mQueued = new List<AnimationState>();
 
         public AnimationClip clip;
         public WrapMode wrapMode;
@@ -105,15 +104,8 @@ namespace UnityEngine
             AnimationState s = this[_name];
             if (s == null)
                 return;
-            if (_mode == QueueMode.PlayNow || !isPlaying)
-            {
-                s.time = 0f;
-                s.mPlaying = true;
-            }
-            else
-            {
-                mQueued.Add(s);
-            }
+            s.time = 0f;
+            s.mPlaying = true;
         }
 
         public void Stop()
@@ -123,14 +115,13 @@ namespace UnityEngine
                 s.mPlaying = false;
                 s.time = 0f;
             }
-            mQueued.Clear();
         }
 
         internal void Advance(float _dt)
         {
             foreach (AnimationState s in mStates.Where(_s => _s.mPlaying).ToArray())
             {
-                s.time += _dt * s.speed;
+                s.time += _dt;
                 if (s.time >= s.length && s.clip.mEndScale.HasValue)
                     transform.localScale = Vector3.one * s.clip.mEndScale.Value;
                 WrapMode mode = s.wrapMode == WrapMode.Default ? wrapMode : s.wrapMode;
@@ -139,13 +130,6 @@ namespace UnityEngine
                     s.mPlaying = false;
                     s.time = 0f;
                 }
-            }
-            if (mQueued.Count > 0 && !isPlaying)
-            {
-                AnimationState next = mQueued[0];
-                mQueued.RemoveAt(0);
-                next.time = 0f;
-                next.mPlaying = true;
             }
         }
     }

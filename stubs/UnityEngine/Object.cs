@@ -3,7 +3,6 @@
 // object in the Host's list; messages are delivered by Host. Left out: serialization, the
 // editor, hide flags, coroutines, Invoke, tags other than a plain string.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -320,7 +319,7 @@ namespace UnityEngine
         internal int mGuiDepth;
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal List<Transform> mChildren = new List<Transform>();
         Transform mParent;
@@ -435,11 +434,6 @@ namespace UnityEngine
                     return null;
             }
             return cur;
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return mChildren.ToList().GetEnumerator();
         }
     }
 }

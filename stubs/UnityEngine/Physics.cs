@@ -126,7 +126,6 @@ namespace UnityEngine
     public class Collision
     {
         public Collider collider;
-        public Vector3 relativeVelocity;
     }
 
     public class Collider : Component
@@ -314,8 +313,8 @@ namespace UnityEngine
                 }
                 else
                 {
-                    _own.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = other, relativeVelocity = _body.velocity }, SendMessageOptions.DontRequireReceiver);
-                    other.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = _own, relativeVelocity = _body.velocity }, SendMessageOptions.DontRequireReceiver);
+                    _own.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = other }, SendMessageOptions.DontRequireReceiver);
+                    other.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = _own }, SendMessageOptions.DontRequireReceiver);
                 }
             }
         }
