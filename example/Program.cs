@@ -305,7 +305,8 @@ public static class Commands
             _at = drawn.Rect.center;
             return true;
         }
-        Collider collider = Solids().FirstOrDefault(_c => _c.name == _name);
+        // no camera shows a 3D object while no main camera is on
+        Collider collider = Camera.main == null ? null : Solids().FirstOrDefault(_c => _c.name == _name);
         _at = collider == null ? Vector2.zero : GuiPoint(collider);
         return collider != null;
     }
