@@ -262,8 +262,8 @@ public class AnimationManager : MonoBehaviour
             }
             
             AnimationState animState = mAnimation[animData.mId];
-            // Blend clips go on layer 0 with additive blending; all other clips go on layer 1.
-            animState.layer     = (animData.mState == State.FOR_BLEND ? 0 : 1);
+            // Blend clips go on layer 2 with additive blending, over all other clips on layer 1.
+            animState.layer     = (animData.mState == State.FOR_BLEND ? 2 : 1);
             animState.blendMode = (animData.mState == State.FOR_BLEND ? AnimationBlendMode.Additive : animState.blendMode);
             if (animData.mState == State.ON_TRIGGER_ENTER || animData.mState == State.ON_TRIGGER_EXIT)
             {

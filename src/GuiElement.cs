@@ -16,6 +16,10 @@ public class GuiElement : MonoBehaviour {
 	private bool mTargetEnabled = true;
 	private bool mTargetDinamic = false;
 	private ElementState mState;
+	/// <summary>
+	/// True when this element's own clip set the PLAYING state, not a parent's.
+	/// </summary>
+	private bool mPlayingOwnAnimation;
 	protected Rect mRect = new Rect();
 
 	public bool mIsDinamic = false;
@@ -221,7 +225,7 @@ public class GuiElement : MonoBehaviour {
 	}
 	
 	public void Update() {
-		if (mState == ElementState.PLAYING && mGuiAnimation != null) {
+		if (mState == ElementState.PLAYING && mGuiAnimation != null && mPlayingOwnAnimation) {
 			// Notices a clip finishing on its own and restores the saved state.
 			if (!mGuiAnimation.isPlaying) {
 				StopAnimation();
@@ -278,6 +282,7 @@ public class GuiElement : MonoBehaviour {
 		GuiElement[] guis = gameObject.GetComponentsInChildren<GuiElement>();
 		foreach (GuiElement g in guis) {
 			g.mState = _state;
+			g.mPlayingOwnAnimation = false;
 		}
 	}
 
@@ -291,6 +296,7 @@ public class GuiElement : MonoBehaviour {
 				if (mGuiAnimation.GetClip(_animationName) != null) {
 					mGuiAnimation.Play(_animationName);
 					SetState(ElementState.PLAYING);
+					mPlayingOwnAnimation = true;
 					SaveTarget();
 					Clickable = false;
 					// Forced dynamic so rects follow the animated transforms every repaint.

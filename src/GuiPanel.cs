@@ -112,14 +112,12 @@ public class GuiPanel : GuiElement {
 			// sampled; e.g. 2048 scaled px on a 1024 side gives a 0.5 fraction.
 			if (mRect.width > screen_h) {
 				mUseTexCoord = true;
-				// Divides the actual Screen.width, not the longer side, so in portrait this
-				// fraction differs from the comparison above.
-				mScreenRect.width = (Screen.width / mRect.width);
+				mScreenRect.width = (screen_h / mRect.width);
 			}
 
 			if (mRect.height > screen_w) {
 				mUseTexCoord = true;
-				mScreenRect.height = (Screen.height / mRect.height);
+				mScreenRect.height = (screen_w / mRect.height);
 			}
 
 			if (mUseTexCoord) {

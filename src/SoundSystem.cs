@@ -184,20 +184,20 @@ public class SoundSystem : MonoBehaviour
         }
 
         // A free source is required even when a unique sound is already playing and nothing new
-        // starts. The source is still recorded under the id below.
+        // starts. Only a source that starts the sound is recorded under the id.
         if (!_unic || ( _unic && !IsPlaying(_sound) ))
         {
             source.clip = clip;
             source.loop = _loop;
             source.Play();
-        }
 
-        if (!mPlayedSounds.ContainsKey(_sound))
-        {
-            mPlayedSounds.Add(_sound, new List<AudioSource>());
-        }
+            if (!mPlayedSounds.ContainsKey(_sound))
+            {
+                mPlayedSounds.Add(_sound, new List<AudioSource>());
+            }
 
-        mPlayedSounds[_sound].Add(source);
+            mPlayedSounds[_sound].Add(source);
+        }
     }
 
     public void StopSound(string _sound)

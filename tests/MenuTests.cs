@@ -146,4 +146,38 @@ public class MenuTests : GameTest
         Assert.Equal("StartScreen", ScreenName);
         Assert.Contains(Host.Drawn, _d => _d.Object == "Options" && _d.Alpha < 1f);
     }
+
+    [Fact]
+    public void FullScreenArtIsCroppedToTheScreenAndChildrenFollowTheirParentsClip()
+    {
+        ToStartScreen();
+        // Portrait: a 2048 x 1536 full-screen texture laid on 1024 x 768 samples half of each side.
+        Screen.width = 768;
+        Screen.height = 1024;
+        try
+        {
+            GuiPanel art = new GameObject("Art").AddComponent<GuiPanel>();
+            art.mFullScreen = true;
+            art.mTexture = new Texture2D(2048, 1536);
+            Run("wait 0.1");
+            Assert.Equal(new Rect(0.25f, 0.25f, 0.5f, 0.5f), Host.Drawn.Last(_d => _d.Object == "Art").TexCoords);
+        }
+        finally
+        {
+            Screen.width = 1024;
+            Screen.height = 768;
+        }
+
+        GameObject parent = new GameObject("Parent");
+        parent.AddComponent<Animation>().AddClip(new AnimationClip { name = "Show", length = 0.5f }, "Show");
+        parent.AddComponent<GuiPanel>().mStartAnimation = "Show";
+        GameObject child = new GameObject("Child");
+        child.transform.parent = parent.transform;
+        child.AddComponent<Animation>();
+        GuiPanel childPanel = child.AddComponent<GuiPanel>();
+        Run("wait 0.2");
+        Assert.True(childPanel.AnimationPlaying && !childPanel.Clickable);
+        Run("wait 0.5");
+        Assert.True(!childPanel.AnimationPlaying && childPanel.Clickable);
+    }
 }

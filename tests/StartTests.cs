@@ -43,4 +43,15 @@ public class StartTests : GameTest
         manager.LoadLevel("main_menu");
         Assert.True(manager.IsInLoadProgress());
     }
+
+    [Fact]
+    public void AUniqueSoundPlayedAgainKeepsNoSourceSoStoppingItLeavesOtherSounds()
+    {
+        ToStartScreen();
+        SoundSystem.Instance.PlaySound("OpenDoor");
+        SoundSystem.Instance.PlaySound("OpenDoor");
+        SoundSystem.Instance.PlaySound("Star", false);
+        SoundSystem.Instance.StopSound("OpenDoor");
+        Assert.True(Logged("OpenDoor stops") && !Logged("Star stops"));
+    }
 }

@@ -45,11 +45,11 @@ namespace UnityEngine
         public static Color color = Color.white;
         internal static string sCaller;
 
-        static void Record(string _kind, Rect _rect, string _content)
+        static void Record(string _kind, Rect _rect, string _content, Rect _texCoords = default(Rect))
         {
             // An empty rect shows nothing, so it is not recorded.
             if (Event.current != null && Event.current.type == EventType.Repaint && _rect.width != 0 && _rect.height != 0)
-                Host.Drawn.Add(new Drawing { Object = sCaller, Kind = _kind, Rect = _rect, Content = _content, Alpha = color.a });
+                Host.Drawn.Add(new Drawing { Object = sCaller, Kind = _kind, Rect = _rect, Content = _content, Alpha = color.a, TexCoords = _texCoords });
         }
 
         public static void Label(Rect _rect, string _text)
@@ -79,7 +79,7 @@ namespace UnityEngine
 
         public static void DrawTextureWithTexCoords(Rect _rect, Texture _texture, Rect _texCoords)
         {
-            Record("texture", _rect, _texture == null ? "" : _texture.name);
+            Record("texture", _rect, _texture == null ? "" : _texture.name, _texCoords);
         }
     }
 

@@ -436,5 +436,7 @@ namespace UnityEngine
         public Rect Rect;
         public string Content;
         public float Alpha;
+        /// <summary>The part of the texture sampled, for a draw with texture coordinates.</summary>
+        public Rect TexCoords;
     }
 }
