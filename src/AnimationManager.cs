@@ -162,9 +162,9 @@ public class AnimationManager : MonoBehaviour
             return false;
         }
          
-        // This is false before anything has played, and true while the clip's time is below its
-        // length.
-        return (mAnimation[mCurAnimationData.mId].time < mAnimation[mCurAnimationData.mId].length);         
+        // This is false before anything has played, and true while the clip plays and its time is
+        // below its length (a ClampForever clip keeps playing past its length).
+        return (mAnimation.IsPlaying(mCurAnimationData.mId) && mAnimation[mCurAnimationData.mId].time < mAnimation[mCurAnimationData.mId].length);         
     }       
     
     #endregion

@@ -94,10 +94,6 @@ public class GameScreen : BaseGameScreen
 	{
 		base.Start();
 		
-		// Set before the GameManager check so the hint button refreshes after a timer unlock
-		// purchase even if the screen bails out below.
-		InAppPurchase.Instance.mOnTimerUnlocked = OnUnlockHints;
-		
 		mGameManager = FindObjectOfType( typeof(GameManager) ) as GameManager;
 		if( mGameManager == null )
 		{
@@ -132,6 +128,10 @@ public class GameScreen : BaseGameScreen
 			Debug.LogError( "Can't find Hint button label Object on Level!" );
 			return;
 		}		
+		
+		// Set once the hint button is found, and cleared when the screen closes, so a timer unlock
+		// purchase refreshes only a live hint button.
+		InAppPurchase.Instance.mOnTimerUnlocked = OnUnlockHints;
 		
 		// устанавливаем
 		mRavelsCountLabel.mText = string.Format( " {0}", mGameManager.UsedRavels );
@@ -203,6 +203,7 @@ public class GameScreen : BaseGameScreen
 		{
 			mGameManager = null;
 		}
+		InAppPurchase.Instance.mOnTimerUnlocked = null;
 		
 		base.UninitScreen();
 	}

@@ -76,7 +76,7 @@ public class GuiAutoScroller : GuiScroller
                 	}
                 }
                 
-                transform.localPosition = new Vector3(currentX, currentY, transform.position.z);
+                transform.localPosition = new Vector3(currentX, currentY, transform.localPosition.z);
                 
                 mPause = true;
                 mEndTime = Time.time + mPauseTime;

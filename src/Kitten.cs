@@ -83,7 +83,7 @@ public class Kitten : MonoBehaviour
         }
         else
         {
-            if (mSleepParticles != null && mNextSwitch < Time.time)
+            if (mSleepParticles != null && mSleepCustomEffects.Count > 0 && mNextSwitch < Time.time)
             {
                 if (!mCustomPlay)
                 {

@@ -97,17 +97,16 @@ public partial class MainMenuManager : MonoBehaviour
 			}
 			mCurAnimState = _animState;
 			
-			// An empty clip name skips playback; for END it still stops the object.
+			// An empty clip name skips playback; for END it still stops the object. Sub sets get
+			// the state either way.
 			if (string.IsNullOrEmpty(animName))
 			{
 				if (mCurAnimState == AnimState.END)
 				{
 					mAnimation.Stop();
 				}
-				return;
 			}
-
-			if (_animState == AnimState.BEGIN)
+			else if (_animState == AnimState.BEGIN)
 			{
 				mAnimation.Play(animName);
 			}

@@ -306,8 +306,12 @@ public class ProfileManager
                     mScore -= glob.mScore;
                     mScore += _score;
 
+                    mSeconds -= glob.mSeconds;
+                    mSeconds += _seconds;
+
                     glob.mRavelsCount = _ravelsCount;
                     glob.mScore = _score;
+                    glob.mSeconds = _seconds;
                     didEdit = true;
                 }
             }
