@@ -100,9 +100,9 @@ public partial class Core : MonoBehaviour
 
     public void Start()
     {
-		AchievementGUIManager aGUIManager = GetComponent<AchievementGUIManager>();
+		AchievementGUIManager guiManager = GetComponent<AchievementGUIManager>();
 		mAchievementManager = AchievementManager.Instance;
-		mAchievementManager.SetData(aGUIManager);
+		mAchievementManager.SetData(guiManager);
 		
         DontDestroyOnLoad(gameObject);
 
@@ -110,7 +110,7 @@ public partial class Core : MonoBehaviour
         // YRate is 1.0 at 768 pixels.
         int height = Screen.height < Screen.width ? Screen.height : Screen.width;
 		
-		YRate = (float)height / mDefaultHeight;
+		YRate = height / mDefaultHeight;
 		
 		// Fonts are sorted by ascending height so the loop below keeps the last matching one,
 		// which is the largest font not taller than the screen.
@@ -163,14 +163,14 @@ public partial class Core : MonoBehaviour
         SocialManager.Start();
 
         // СТАРТ С ЛОГОТИПОВ
-        GameScreenData _screenData = new GameScreenData();
+        GameScreenData screenData = new GameScreenData();
 
         // The logo screens chain through OnScreenDone: number 1 leads to a second logo, number 2
         // leads to loading the main menu.
-        _screenData.TryAddData<string>("logoName", "Zalrizo");
-        _screenData.TryAddData<int>("number", 1);
+        screenData.TryAddData<string>("logoName", "Zalrizo");
+        screenData.TryAddData<int>("number", 1);
 
-        ShowScreen<LogoScreen>(_screenData);
+        ShowScreen<LogoScreen>(screenData);
 
         SoundSystem.Instance.SetCamera(mCameraObject);
 		
@@ -252,7 +252,7 @@ public partial class Core : MonoBehaviour
 
         mLastScreenData = _screenData;
 
-        mCurGameScreen = (BaseGameScreen)gameObject.AddComponent<T>();
+        mCurGameScreen = gameObject.AddComponent<T>();
         mCurGameScreen.AddScreenDoneHandler(OnScreenDone);
         mCurGameScreen.SetData(mLastScreenData, new GameObject[0]);
     }
@@ -330,23 +330,23 @@ public partial class Core : MonoBehaviour
         {
             // Any scene id not listed here is treated as a level scene, and the level set last in
             // mCurLevel is passed to the game screen.
-            string s = _screenData.TryGetData<string>("scene_id");
-            if (s == "main_menu")
+            string sceneId = _screenData.TryGetData<string>("scene_id");
+            if (sceneId == "main_menu")
             {
                 SoundSystem.Instance.PlayMusic("cat_f");
                 ShowScreen<StartScreen>(_screenData);
             }
-            else if (s == "select_level")
+            else if (sceneId == "select_level")
             {
                 SoundSystem.Instance.PlayMusic("cat_f");
                 ShowScreen<LevelsScreen>(_screenData);
             }
-            else if (s == "EpisodeScreen")
+            else if (sceneId == "EpisodeScreen")
             {
                 SoundSystem.Instance.PlayMusic("cat_f");
                 ShowScreen<EpisodeScreen>(_screenData);
             }
-            else if (s == "CreditsScreen")
+            else if (sceneId == "CreditsScreen")
             {
                 SoundSystem.Instance.PlayMusic("cat_f");
                 ShowScreen<CreditsScreen>(_screenData);
@@ -394,8 +394,8 @@ public partial class Core : MonoBehaviour
         }
         else if (mCurGameScreen is LevelsScreen)
         {
-            bool back_pressed = _screenData.TryGetData<bool>("backButton");
-            if (back_pressed)
+            bool backPressed = _screenData.TryGetData<bool>("backButton");
+            if (backPressed)
             {
                 _screenData.AddData<LevelsSet>("Episodes", mLevels);
                 _screenData.AddData<int>("curEpisode", mCurEpisode);
@@ -543,12 +543,12 @@ public partial class Core : MonoBehaviour
 	
     void OptionsScreenDone(GameScreenData _screenData)
     {
-        string _id = _screenData.TryGetData<string>("selection");
-        if (_id == "Back")
+        string selection = _screenData.TryGetData<string>("selection");
+        if (selection == "Back")
         {
             ShowScreen<StartScreen>(_screenData);
         }
-        else if (_id == "EULA")
+        else if (selection == "EULA")
         {
             ShowScreen<EULAScreen>(_screenData);
         }
@@ -556,11 +556,11 @@ public partial class Core : MonoBehaviour
 
     void StartScreenDone(GameScreenData _screenData)
     {
-        string _id = _screenData.TryGetData<string>("selection");
-        if (_id == null)
+        string selection = _screenData.TryGetData<string>("selection");
+        if (selection == null)
             return;
 
-        switch (_id)
+        switch (selection)
         {
             case "Play":
 				_screenData = new GameScreenData();

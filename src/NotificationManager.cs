@@ -8,14 +8,14 @@ using UnityEngine;
 /// </summary>
 public class NotificationManager : MonoBehaviour
 {
-	private static NotificationManager cs;
+	private static NotificationManager sInstance;
 	
 	private List<string> mMessages = new List<string>();
 
 	public static NotificationManager Instance
 	{
-		get { return cs; }
-		set { cs = value; }
+		get { return sInstance; }
+		set { sInstance = value; }
 	}
 
 	public void Start()
