@@ -89,12 +89,12 @@ public class FinalResultScreen : BaseGameScreen
 		
 		if ( mCurScore > 0 )
 		{
-			float tempF = mSpeed * Time.deltaTime;
-			if ( ( mCurScore - tempF ) < 0f )
-				tempF = mCurScore;
+			float step = mSpeed * Time.deltaTime;
+			if ( ( mCurScore - step ) < 0f )
+				step = mCurScore;
 			
-			mFinalScore += tempF;
-			mCurScore -= tempF;
+			mFinalScore += step;
+			mCurScore -= step;
 			
 			mScore.mText = Mathf.RoundToInt(mFinalScore).ToString();
 			mRavels.mText = "100500";

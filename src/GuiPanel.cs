@@ -88,8 +88,8 @@ public class GuiPanel : GuiElement {
 		// Full-screen layout treats the longer screen side as width and the shorter as height,
 		// whatever the orientation.
 		if (mFullScreen) {
-			int screen_h = (Screen.height > Screen.width) ? Screen.height : Screen.width;
-			int screen_w= (Screen.height < Screen.width) ? Screen.height : Screen.width;
+			int longSide = (Screen.height > Screen.width) ? Screen.height : Screen.width;
+			int shortSide = (Screen.height < Screen.width) ? Screen.height : Screen.width;
 
 			base.Resize();
 
@@ -101,23 +101,21 @@ public class GuiPanel : GuiElement {
 
 			ScaleRect(ref mRect);
 
-			float val = 0;
-			mScreenRect.y = val;
-			mScreenRect.x = val;
-			val = 1;
-			mScreenRect.height = val;
-			mScreenRect.width = val;
+			mScreenRect.y = 0;
+			mScreenRect.x = 0;
+			mScreenRect.height = 1;
+			mScreenRect.width = 1;
 
 			// When the scaled texture is larger than the screen, only the part that fits is
 			// sampled; e.g. 2048 scaled px on a 1024 side gives a 0.5 fraction.
-			if (mRect.width > screen_h) {
+			if (mRect.width > longSide) {
 				mUseTexCoord = true;
-				mScreenRect.width = (screen_h / mRect.width);
+				mScreenRect.width = (longSide / mRect.width);
 			}
 
-			if (mRect.height > screen_w) {
+			if (mRect.height > shortSide) {
 				mUseTexCoord = true;
-				mScreenRect.height = (screen_w / mRect.height);
+				mScreenRect.height = (shortSide / mRect.height);
 			}
 
 			if (mUseTexCoord) {
@@ -126,11 +124,11 @@ public class GuiPanel : GuiElement {
 				mScreenRect.y = 0.5f - mScreenRect.height / 2;
 			}
 
-			mRect.width = screen_h;
-			mRect.height = screen_w;
+			mRect.width = longSide;
+			mRect.height = shortSide;
 
-			mRect.x += screen_h * transform.position.x;
-			mRect.y += screen_w * transform.position.y;
+			mRect.x += longSide * transform.position.x;
+			mRect.y += shortSide * transform.position.y;
 		}else {
 			base.Resize();
 		}

@@ -214,16 +214,16 @@ public class LevelResultScreen : BaseGameScreen
 				SoundSystem.Instance.PlaySound( "ScoresSound" );
 			}
 
-			float tempF = mSpeed * Time.deltaTime;
+			float step = mSpeed * Time.deltaTime;
 			// Clamps the last step so the shown total lands exactly on the score instead of going
 			// past it.
-			if ( ( mCurScore - tempF ) < 0f )
+			if ( ( mCurScore - step ) < 0f )
 			{
-				tempF = mCurScore;
+				step = mCurScore;
 			}
 			
-			mFinalScore += tempF;
-			mCurScore -= tempF;
+			mFinalScore += step;
+			mCurScore -= step;
 			
 			mScore.mText = Mathf.RoundToInt(mFinalScore).ToString();
 			mScore.Resize();

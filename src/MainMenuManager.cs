@@ -90,8 +90,8 @@ public partial class MainMenuManager : MonoBehaviour
         mCurCamera = GetComponentInChildren<Camera>();
         mMainCamera = Camera.main;
         
-        (mCurCamera as Camera).enabled = true;
-        (mMainCamera as Camera).enabled = false;
+        mCurCamera.enabled = true;
+        mMainCamera.enabled = false;
         
         mCurCamera.tag = "MainCamera";
         
@@ -133,11 +133,11 @@ public partial class MainMenuManager : MonoBehaviour
     {
         if (mCurCamera != null)
         {
-            (mCurCamera as Camera).enabled = false;
+            mCurCamera.enabled = false;
         }
         if (mMainCamera != null)
         {
-            (mMainCamera as Camera).enabled = true;
+            mMainCamera.enabled = true;
         }
     }
     
@@ -256,8 +256,8 @@ public partial class MainMenuManager : MonoBehaviour
 		mReleased = true;
 		mAnimEndTime = 0.0f;
 	
-		(((Component)mKittenMainMenu).transform.parent.animation as Animation).Stop();
-		(((Component)mKittenMainMenu) as KittenMainMenu).transform.position = Vector3.zero;
+		mKittenMainMenu.transform.parent.animation.Stop();
+		mKittenMainMenu.transform.position = Vector3.zero;
     }
     
     /// <summary>

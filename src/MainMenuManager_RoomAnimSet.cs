@@ -23,8 +23,8 @@ public partial class MainMenuManager : MonoBehaviour
 				candidates.Remove(mCurAnimSet);
 			}
 			
-			int obj = Random.Range(0, candidates.Count);
-			mCurAnimSet = candidates[obj];
+			int index = Random.Range(0, candidates.Count);
+			mCurAnimSet = candidates[index];
 			mCurAnimState = AnimState.NONE;
 			
 			if (_immediate)
