@@ -78,73 +78,73 @@ public class ProfileManager
         GameResult ParseGameResult(string _data)
         {
             GameResult story = new GameResult();
-            string[] data1 = _data.Split(':');
+            string[] episodeParts = _data.Split(':');
 
-            foreach (var part1 in data1)
+            foreach (var episodePart in episodeParts)
             {
-                if (string.IsNullOrEmpty(part1))
+                if (string.IsNullOrEmpty(episodePart))
                     continue;
 
                 // An episode chunk without "-" makes IndexOf return -1, and Substring then throws.
-                string epSubStr = part1.Substring(0, part1.IndexOf("-"));
-                string[] data2 = part1.Substring(part1.IndexOf("-") + 1).Split(' ');
+                string episodeText = episodePart.Substring(0, episodePart.IndexOf("-"));
+                string[] levelParts = episodePart.Substring(episodePart.IndexOf("-") + 1).Split(' ');
 
-                int episodeI;
-                if (!int.TryParse(epSubStr.Trim(), out episodeI))
+                int episode;
+                if (!int.TryParse(episodeText.Trim(), out episode))
                 {
-                    Debug.LogError("Cant parse int:" + epSubStr);
+                    Debug.LogError("Cant parse int:" + episodeText);
                     continue;
                 }
 
-                foreach (var part2 in data2)
+                foreach (var levelPart in levelParts)
                 {
-                    if (string.IsNullOrEmpty(part2))
+                    if (string.IsNullOrEmpty(levelPart))
                         continue;
 
-                    string[] data3 = part2.Split('/');
+                    string[] fields = levelPart.Split('/');
 
-                    int levelI;
-                    if (!int.TryParse(data3[0].Trim(), out levelI))
+                    int level;
+                    if (!int.TryParse(fields[0].Trim(), out level))
                     {
-                        Debug.LogError("Cant parse int:" + data3[0].Trim());
+                        Debug.LogError("Cant parse int:" + fields[0].Trim());
                         continue;
                     }
                     int ravelsCount;
                     // Every entry needs at least level and ravels; an entry with only one field
-                    // throws on data3[1].
-                    if (!int.TryParse(data3[1].Trim(), out ravelsCount))
+                    // throws on fields[1].
+                    if (!int.TryParse(fields[1].Trim(), out ravelsCount))
                     {
-                        Debug.LogError("Cant parse int:" + data3[1].Trim());
+                        Debug.LogError("Cant parse int:" + fields[1].Trim());
                         continue;
                     }
 
 					// Score and seconds are optional, so two-field entries still load, with both
 					// set to 0.
 					int scores;
-					if (data3.Length < 3)
+					if (fields.Length < 3)
 					{
 						scores = 0;
 					}
-					else if (!int.TryParse(data3[2].Trim(), out scores))
+					else if (!int.TryParse(fields[2].Trim(), out scores))
 					{
-						Debug.LogError("Cant parse int:" + data3[2].Trim());
+						Debug.LogError("Cant parse int:" + fields[2].Trim());
 						continue;
 					}
 					
 					int seconds;
-					if (data3.Length < 4)
+					if (fields.Length < 4)
 					{
 						seconds = 0;
 					}
-					else if (!int.TryParse(data3[3].Trim(), out seconds))
+					else if (!int.TryParse(fields[3].Trim(), out seconds))
 					{
-						Debug.LogError("Cant parse int:" + data3[3].Trim());
+						Debug.LogError("Cant parse int:" + fields[3].Trim());
 						continue;
 					}
 										
                     // _check is false, so a duplicate level in the string replaces the stored
                     // entry only when that entry has 0 ravels.
-                    story.AddLevelDone(episodeI, levelI, ravelsCount, scores, seconds, false);
+                    story.AddLevelDone(episode, level, ravelsCount, scores, seconds, false);
                 }
             }
 
@@ -286,32 +286,32 @@ public class ProfileManager
             bool didEdit = false;
             if (mLevelsDone.ContainsKey(_episode))
             {
-                List<LevelResult> ofGlobals = mLevelsDone[_episode];
+                List<LevelResult> levels = mLevelsDone[_episode];
 
                 // SingleOrDefault throws if an episode holds two entries for the same level.
-                LevelResult glob = ofGlobals.SingleOrDefault(result => result.mLevel == _level);
-                if (glob == null)
+                LevelResult stored = levels.SingleOrDefault(result => result.mLevel == _level);
+                if (stored == null)
                 {
                     // такого уровня не существует, пишем впервые
-                    ofGlobals.Add(new LevelResult { mLevel = _level, mRavelsCount = _ravelsCount, mScore = _score, mSeconds = _seconds });
+                    levels.Add(new LevelResult { mLevel = _level, mRavelsCount = _ravelsCount, mScore = _score, mSeconds = _seconds });
 
                     mScore += _score;
                     didEdit = true;
 					mSeconds += _seconds;
                 }
-                else if (_check && (glob.mScore < _score) || glob.mRavelsCount == 0)
+                else if (_check && (stored.mScore < _score) || stored.mRavelsCount == 0)
                 {
                     // такой уровень есть, но набранные очки выше, нежели предыдущие!
                     // стало быть, можно записывать result на новое место
-                    mScore -= glob.mScore;
+                    mScore -= stored.mScore;
                     mScore += _score;
 
-                    mSeconds -= glob.mSeconds;
+                    mSeconds -= stored.mSeconds;
                     mSeconds += _seconds;
 
-                    glob.mRavelsCount = _ravelsCount;
-                    glob.mScore = _score;
-                    glob.mSeconds = _seconds;
+                    stored.mRavelsCount = _ravelsCount;
+                    stored.mScore = _score;
+                    stored.mSeconds = _seconds;
                     didEdit = true;
                 }
             }
@@ -342,12 +342,12 @@ public class ProfileManager
 
         public int GetDoneLevelsCount()
         {
-            int answer = 0;
-            foreach (var level in mLevelsDone)
+            int count = 0;
+            foreach (var episode in mLevelsDone)
             {
-                answer += level.Value.Count;
+                count += episode.Value.Count;
             }
-            return answer;
+            return count;
         }
     }
 
@@ -506,12 +506,12 @@ public class ProfileManager
     {
         // Progress is always written under the "Player" keys, while LoadProfile reads under the
         // profile's own id. Only a profile with the id "Player" reads back what is saved.
-        string profile = mDefaultName;
+        string profileId = mDefaultName;
 
-        PlayerPrefs.SetInt(profile + "_episode", mCurProfile.mLastEpisode);
+        PlayerPrefs.SetInt(profileId + "_episode", mCurProfile.mLastEpisode);
 
         ResultBuilder builder = new ResultBuilder();
-        PlayerPrefs.SetString(profile + "_progress", builder.BuildString(mCurProfile.GameResult));
+        PlayerPrefs.SetString(profileId + "_progress", builder.BuildString(mCurProfile.GameResult));
     }
 
     public void ResetProfiles()
