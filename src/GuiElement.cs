@@ -138,26 +138,26 @@ public class GuiElement : MonoBehaviour {
 		mRect.y += Screen.height * transform.position.y;
 
 		//Scale
-		Vector3 sc = transform.localScale;
-		sc.Scale(ParentScale);
+		Vector3 scale = transform.localScale;
+		scale.Scale(ParentScale);
 
 		//position scale correction
-		mRect.x -= mRect.width * sc.x / 2 - mRect.width / 2;
-		mRect.y -= mRect.height * sc.y / 2 - mRect.height / 2;
+		mRect.x -= mRect.width * scale.x / 2 - mRect.width / 2;
+		mRect.y -= mRect.height * scale.y / 2 - mRect.height / 2;
 
-		mRect.width *= sc.x;
-		mRect.height *= sc.y;
+		mRect.width *= scale.x;
+		mRect.height *= scale.y;
 
 		ScaledRect = mRect;
 
 		//delta child
-		List<GuiElement> child = new List<GuiElement>();
+		List<GuiElement> children = new List<GuiElement>();
 		int count = transform.GetChildCount();
 
 		for (int i = 0; i < count; ++i) {
 			GuiElement gui = transform.GetChild(i).GetComponent<GuiElement>();
 			if (gui != null) {
-				child.Add(gui);
+				children.Add(gui);
 			}
 		}
 
@@ -190,7 +190,7 @@ public class GuiElement : MonoBehaviour {
 			mRect.x -= delta.x + ParentDeltaPos.x;
 			mRect.y -= delta.y + ParentDeltaPos.y;
 
-			foreach (GuiElement g in child) {
+			foreach (GuiElement g in children) {
 				g.ParentDeltaPos = delta;
 			}
 		}
@@ -201,17 +201,17 @@ public class GuiElement : MonoBehaviour {
 	/// before its own children.
 	/// </summary>
 	void SetChildGuiScale(GuiElement _childGui) {
-		List<GuiElement> child = new List<GuiElement>();
+		List<GuiElement> children = new List<GuiElement>();
 		int count = _childGui.transform.GetChildCount();
 		
 		for (int i = 0; i < count; ++i) {
 			GuiElement gui = _childGui.transform.GetChild(i).GetComponent<GuiElement>();
 			if (gui != null) {
-				child.Add(gui);
+				children.Add(gui);
 			}
 		}
 
-		foreach (GuiElement g in child) {
+		foreach (GuiElement g in children) {
 			g.ParentScale = _childGui.ParentScale;
 
 			Vector3 p = g.ParentScale;

@@ -26,7 +26,7 @@ public class Kitten : MonoBehaviour
     BodyRotate mBodyRotate = null;
     float mNextSwitch = 0.0f;
     bool mCustomPlay = false;
-    int mcustomIndex = 0;
+    int mCustomIndex = 0;
     bool mCustomIsOn = false;
 
     public void Start()
@@ -87,10 +87,10 @@ public class Kitten : MonoBehaviour
             {
                 if (!mCustomPlay)
                 {
-                    mcustomIndex = Random.Range(0, mSleepCustomEffects.Count);
-                    mNextSwitch = Time.time + mSleepCustomEffects[mcustomIndex].mLength;
+                    mCustomIndex = Random.Range(0, mSleepCustomEffects.Count);
+                    mNextSwitch = Time.time + mSleepCustomEffects[mCustomIndex].mLength;
                     mCustomPlay = true;
-                    mSleepCustomEffects[mcustomIndex].mParticles.emit = true;
+                    mSleepCustomEffects[mCustomIndex].mParticles.emit = true;
                     if (mOffOnCustomPlay)
                     {
                         mSleepParticles.emit = false;
@@ -101,10 +101,10 @@ public class Kitten : MonoBehaviour
                 {
                     if (mCustomIsOn)
                     {
-                        mSleepCustomEffects[mcustomIndex].mParticles.emit = false;
+                        mSleepCustomEffects[mCustomIndex].mParticles.emit = false;
                         mCustomIsOn = false;
                     }
-                    if (mSleepCustomEffects[mcustomIndex].mParticles.particles.Length == 0)
+                    if (mSleepCustomEffects[mCustomIndex].mParticles.particles.Length == 0)
                     {
                         if (mOffOnCustomPlay)
                         {
@@ -129,10 +129,10 @@ public class Kitten : MonoBehaviour
         if (mSleepEffect != null)
         {
             mSleepEffect.active = true;
-            foreach(SleepEffects effext in mSleepCustomEffects)
+            foreach(SleepEffects effect in mSleepCustomEffects)
             {
-                effext.mParticles.gameObject.active = true;
-                effext.mParticles.ClearParticles();
+                effect.mParticles.gameObject.active = true;
+                effect.mParticles.ClearParticles();
             }
         }
 
@@ -166,9 +166,9 @@ public class Kitten : MonoBehaviour
                 if (mSleepEffect != null)
                 {
                     mSleepEffect.active = false;
-                    foreach (SleepEffects effext in mSleepCustomEffects)
+                    foreach (SleepEffects effect in mSleepCustomEffects)
                     {
-                        effext.mParticles.gameObject.active = false;
+                        effect.mParticles.gameObject.active = false;
                     }
                 }
 
@@ -202,9 +202,9 @@ public class Kitten : MonoBehaviour
         if (mSleepEffect != null)
         {
             mSleepEffect.active = false;
-            foreach (SleepEffects effext in mSleepCustomEffects)
+            foreach (SleepEffects effect in mSleepCustomEffects)
             {
-                effext.mParticles.gameObject.active = false;
+                effect.mParticles.gameObject.active = false;
             }
         }
 

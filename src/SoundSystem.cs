@@ -155,12 +155,12 @@ public class SoundSystem : MonoBehaviour
         PlaySound(_sound, true, false);
     }
 
-    public void PlaySound(string _sound, bool _unic)
+    public void PlaySound(string _sound, bool _unique)
     { 
-        PlaySound(_sound, _unic, false);
+        PlaySound(_sound, _unique, false);
     }
 
-    public void PlaySound(string _sound, bool _unic, bool _loop)
+    public void PlaySound(string _sound, bool _unique, bool _loop)
     {
         if (!OptionsManager.Instance.mSoundOn)
             return;
@@ -185,7 +185,7 @@ public class SoundSystem : MonoBehaviour
 
         // A free source is required even when a unique sound is already playing and nothing new
         // starts. Only a source that starts the sound is recorded under the id.
-        if (!_unic || ( _unic && !IsPlaying(_sound) ))
+        if (!_unique || ( _unique && !IsPlaying(_sound) ))
         {
             source.clip = clip;
             source.loop = _loop;
@@ -213,13 +213,10 @@ public class SoundSystem : MonoBehaviour
             return;
         }
 
-        int count = 0;
-
         foreach (AudioSource source in sources)
         {
             source.Stop();
             source.loop = false;
-            count++;
         }
 
         // The id is removed at once, so IsPlaying turns false immediately rather than on the next

@@ -12,7 +12,7 @@ public class StartScreen : BaseGameScreen
     private ProfileManager.Profile mCurPlayer;
 
     private GameObject mAchievementsButton;
-    private GameObject mLeaderbordsButton;
+    private GameObject mLeaderboardsButton;
 
     private YesNoDialog mYesNoDialog;
 
@@ -32,7 +32,7 @@ public class StartScreen : BaseGameScreen
         // The Achievements and Leaderboards buttons are hidden here, and their clicks are
         // swallowed in OnClick without closing.
         mAchievementsButton = mCurrentObject.transform.Find("Board/Achievements").gameObject;
-        mLeaderbordsButton = mCurrentObject.transform.Find("Board/Leaderboards").gameObject;
+        mLeaderboardsButton = mCurrentObject.transform.Find("Board/Leaderboards").gameObject;
 
         mYesNoDialog = mCurrentObject.GetComponentInChildren<YesNoDialog>();
 
@@ -41,9 +41,9 @@ public class StartScreen : BaseGameScreen
             mAchievementsButton.active = false;
         }
 
-        if (mLeaderbordsButton != null)
+        if (mLeaderboardsButton != null)
         {
-            mLeaderbordsButton.active = false;
+            mLeaderboardsButton.active = false;
         }
      }
 

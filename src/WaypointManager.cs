@@ -62,9 +62,9 @@ public class WaypointManager : MonoBehaviour
 		TextAsset textAsset;
 		byte[] byteArray;
 		MemoryStream memoryStream;
-		Vector3 temp;
+		Vector3 waypoint;
 		string value;
-		string[] strs;
+		string[] coordinates;
 		Queue<Vector3> waypoints;
         
         try
@@ -90,11 +90,11 @@ public class WaypointManager : MonoBehaviour
 			{
 	            value = xmlReader.ReadElementContentAsString();
 	            
-	            strs = value.Split(new char[]{','});
-	            temp.x = System.Xml.XmlConvert.ToSingle(strs[0]);
-	            temp.y = System.Xml.XmlConvert.ToSingle(strs[1]);
-	            temp.z = System.Xml.XmlConvert.ToSingle(strs[2]);
-	            waypoints.Enqueue(temp);
+	            coordinates = value.Split(new char[]{','});
+	            waypoint.x = System.Xml.XmlConvert.ToSingle(coordinates[0]);
+	            waypoint.y = System.Xml.XmlConvert.ToSingle(coordinates[1]);
+	            waypoint.z = System.Xml.XmlConvert.ToSingle(coordinates[2]);
+	            waypoints.Enqueue(waypoint);
 			}
 		}
 
