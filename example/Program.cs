@@ -305,14 +305,16 @@ public static class Commands
             _at = drawn.Rect.center;
             return true;
         }
-        // no camera shows a 3D object while no main camera is on
-        Collider collider = Camera.main == null ? null : Solids().FirstOrDefault(_c => _c.name == _name);
+        Collider collider = Solids().FirstOrDefault(_c => _c.name == _name);
         _at = collider == null ? Vector2.zero : GuiPoint(collider);
         return collider != null;
     }
 
+    /// <summary>The 3D objects on view: none while no main camera is on.</summary>
     static IEnumerable<Collider> Solids()
     {
+        if (Camera.main == null)
+            return Enumerable.Empty<Collider>();
         return Host.LiveObjects().Where(_g => _g.activeInHierarchy).Select(_g => _g.collider).Where(_c => _c != null);
     }
 
@@ -329,8 +331,6 @@ public static class Commands
         yield return "screen: " + (screen == null ? "none" : screen.GetType().Name);
         foreach (Drawing d in Host.Drawn)
             yield return string.Format(CultureInfo.InvariantCulture, "  {0} {1} ({2:0},{3:0},{4:0},{5:0}) {6}", d.Object, d.Kind, d.Rect.x, d.Rect.y, d.Rect.width, d.Rect.height, d.Content);
-        if (Camera.main == null)
-            yield break;
         foreach (Collider c in Solids())
         {
             Vector2 p = GuiPoint(c);
